@@ -1,0 +1,167 @@
+using System.Linq.Expressions;
+
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.UI.Events;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Selection;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.DB.Electrical;
+using Autodesk.Revit.DB.Architecture;
+
+
+using RevitData;
+using RevitTool;
+using RevitGeo;
+
+namespace RevitElment
+{
+    public class Hi_RcWindow : Hi_RcCommandData
+    {
+        private Autodesk.Revit.DB.FamilyInstance m_rvtWindows;
+
+        public Hi_RcWindow(Autodesk.Revit.UI.ExternalCommandData cmdData, Autodesk.Revit.DB.FamilyInstance door)
+            : base(cmdData)
+        {
+            m_rvtWindows = door;
+        }
+
+        public Autodesk.Revit.DB.FamilyInstance Instance
+        {
+            get { return m_rvtWindows; }
+        }
+
+
+        public RevitElment.Hi_RcLevel Level
+        {
+            get
+            {
+                Autodesk.Revit.DB.Level level = null;
+                if (m_rvtWindows != null)
+                {
+                    Autodesk.Revit.DB.ElementId levelid = m_rvtWindows.GetParaValue<Autodesk.Revit.DB.ElementId>("标高");
+                    level = Doc.GetElement(levelid) as Autodesk.Revit.DB.Level;
+                }
+                return new Hi_RcLevel(commandData, level);
+            }
+            set
+            {
+                if (m_rvtWindows != null)
+                {
+                    m_rvtWindows.SetParaValue(BuiltInParameter.FAMILY_LEVEL_PARAM, value.rvtLevel.Id);
+                }
+            }
+        }
+
+        public double BtnOffset
+        {
+            get
+            {
+                double ret = 0;
+                if (m_rvtWindows != null)
+                {
+                    ret = m_rvtWindows.GetParaValue<double>("底高度");
+                    ret *= 304.8;
+                }
+                return ret;
+            }
+            set
+            {
+                if (m_rvtWindows != null)
+                {
+                    double dv = value.British();
+                    m_rvtWindows.SetParaValue(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM, dv);
+                }
+            }
+        }
+        public double TopOffset
+        {
+            get
+            {
+                double ret = 0;
+                if (m_rvtWindows != null)
+                {
+                    ret = m_rvtWindows.GetParaValue<double>("顶高度");
+                    ret *= 304.8;
+                }
+                return ret;
+            }
+            set
+            {
+                if (m_rvtWindows != null)
+                {
+                    double dv = value.British();
+                    m_rvtWindows.SetParaValue(BuiltInParameter.INSTANCE_HEAD_HEIGHT_PARAM, dv);
+                }
+            }
+        }
+
+        public RevitElment.Hi_RcFamilySymbol Symbol
+        {
+            get
+            {
+                FamilySymbol symbol = null;
+                if (m_rvtWindows != null)
+                {
+                    symbol = m_rvtWindows.Symbol;
+                }
+                return new Hi_RcFamilySymbol(commandData, symbol);
+            }
+            set
+            {
+                if (m_rvtWindows != null)
+                {
+                    m_rvtWindows.Symbol = value.Symbol;
+                }
+            }
+        }
+
+        public RevitElment.Hi_RcWall Host
+        {
+            get
+            {
+                Autodesk.Revit.DB.Element host = m_rvtWindows.Host;
+                if (host == null)
+                {
+                    return null;
+                }
+                Autodesk.Revit.DB.Wall wall = host as Autodesk.Revit.DB.Wall;
+                if (wall == null)
+                {
+                    return null;
+                }
+                return new Hi_RcWall(commandData, wall);
+            }
+        }
+
+        public Mi_XYZ Point
+        {
+            get
+            {
+                Autodesk.Revit.DB.LocationPoint location = m_rvtWindows.Location as Autodesk.Revit.DB.LocationPoint;
+                if (location == null)
+                {
+                    return null;
+                }
+                Autodesk.Revit.DB.XYZ pt = location.Point;
+                if (pt == null)
+                {
+                    return null;
+                }
+                Mi_XYZ outpt = pt.TransPt();
+                return outpt;
+            }
+            set
+            {
+                Autodesk.Revit.DB.LocationPoint location = m_rvtWindows.Location as Autodesk.Revit.DB.LocationPoint;
+                if (location == null)
+                {
+                    return;
+                }
+                location.Point = value.Copy().TransPt();
+            }
+        }
+    }
+}
