@@ -4,9 +4,7 @@ using RevitGeo;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;
 using RevitTool;
-using Autodesk.Revit.Creation;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.DB.Analysis;
 
 namespace RevitElment
 {

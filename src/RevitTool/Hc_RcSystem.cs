@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.ApplicationServices;
 using RevitTool;
 
 

@@ -1,5 +1,3 @@
-using Autodesk.Revit.Attributes;
-using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using RevitTool;
@@ -74,7 +72,7 @@ namespace RevitElment
                 {
                     // 公制向英制转换
                     double dBuf = Hi_TGeo.British(value);
-                    Hi_TPara.SetParaValue<double>(m_rvtDoor, BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM, dBuf);
+                    Hi_TPara.SetParaValue<double>(m_rvtDoor, BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM, dBuf);
 
                 }
             }
@@ -101,7 +99,7 @@ namespace RevitElment
                 {
                     // 公制向英制转换
                     double dBuf = Hi_TGeo.British(value);
-                    Hi_TPara.SetParaValue<double>(m_rvtDoor, BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM, dBuf);
+                    Hi_TPara.SetParaValue<double>(m_rvtDoor, BuiltInParameter.INSTANCE_HEAD_HEIGHT_PARAM, dBuf);
 
                 }
             }

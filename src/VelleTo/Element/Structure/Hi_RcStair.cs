@@ -3,16 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 
-using Autodesk.Revit.ApplicationServices;
-using Autodesk.Revit.Attributes;
-using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI.Selection;
 using System.Collections;
-using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Architecture;
 
 using RevitData;
@@ -86,7 +79,7 @@ namespace RevitElment
                 double ret = 0;
                 if (m_rvtStairs != null)
                 {
-                    ret = m_rvtStairs.GetParaValue<double>("底部偏移");
+                    ret = m_rvtStairs.GetParaValue<double>("底部偏移") * 304.8;
                 }
                 return ret;
             }
@@ -106,7 +99,7 @@ namespace RevitElment
                 double ret = 0;
                 if (m_rvtStairs != null)
                 {
-                    ret = m_rvtStairs.GetParaValue<double>("顶部偏移");
+                    ret = m_rvtStairs.GetParaValue<double>("顶部偏移") * 304.8;
                 }
                 return ret;
             }
@@ -290,7 +283,7 @@ namespace RevitElment
                 case 2:
                     return NORRATROStairsType.DoubleStair;
                 default:
-                    return NORRATROStairsType.None;
+                    return NORRATROStairsType.Unknown;
             }
         }
 

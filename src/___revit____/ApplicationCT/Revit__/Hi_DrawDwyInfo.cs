@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI;
 using System.Drawing;
 using RevitData;
 using RevitGeo;

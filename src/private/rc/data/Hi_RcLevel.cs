@@ -4,7 +4,6 @@ using System.Linq;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI.Selection;
 using RevitTool;
 using RevitGeo;
 

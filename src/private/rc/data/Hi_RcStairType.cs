@@ -1,7 +1,5 @@
 using Autodesk.Revit.UI;
-using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.UI.Selection;
 using RevitTool;
 using RevitGeo;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.UI.Selection;
 using RevitTool;
 using RevitGeo;
 
