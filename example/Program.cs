@@ -25,7 +25,7 @@ namespace Example
             level.CreateViewPlan();
             Hi_RcAxis axis = new Hi_RcAxis(cmd, "A", new Mi_Line(new Mi_XYZ(0, -1000, 0), new Mi_XYZ(0, 7000, 0)));
             Hi_RcTravelElement travel = new Hi_RcTravelElement(cmd);
-            Hi_RcColumn column = new Hi_RcColumn(cmd, travel.ReturnStructColumnSymbol()[0], new Mi_XYZ(0, 0, 0), level);
+            Hi_RcColumn column = new Hi_RcColumn(cmd, travel.ReturnStructColumnSymbol()[0], new Mi_XYZ(0, 0, 6000), level);
             Hi_RcFraming beam = new Hi_RcFraming(cmd, travel.ReturnStructFramingSymbol()[0],
                 new Mi_Line(new Mi_XYZ(0, 0, 6000), new Mi_XYZ(6000, 0, 6000)), level);
             Hi_RcFloor floor = new Hi_RcFloor(cmd, travel.ReturnFloorType()[0], Rectangle(0, 0, 6000, 6000), level);
@@ -48,8 +48,8 @@ namespace Example
             Console.WriteLine("梁 {0}: 长 {1} mm", beam.Symbol.Symbol.Name, beam.Curve.Length());
             List<Mi_Area> plans = new List<Mi_Area>(), holes = new List<Mi_Area>();
             floor.PlateInfo(ref plans, ref holes);
-            Console.WriteLine("楼板: 面积 {0} m², 洞口 {1} 个, 洞口 {2} x {3} mm", plans.Sum(p => p.Square()) / 1e6, holes.Count,
-                opening.Width, opening.Height);
+            Console.WriteLine("楼板: 外轮廓 {0} m², 洞口 {1} 个, 洞口面积 {2} m²", plans.Sum(p => p.Square()) / 1e6, holes.Count,
+                opening.SlabHolePoly.Square() / 1e6);
         }
 
         static Mi_PolyCurve Rectangle(double x0, double y0, double x1, double y1)

@@ -9,6 +9,12 @@ namespace RevitGeo
 
         double m_Rad;
 
+        // 弧度值
+        public double Value
+        {
+            get { return m_Rad; }
+        }
+
         public static explicit operator Mi_Angle(double radians)
         {
             Mi_Angle a = new Mi_Angle();

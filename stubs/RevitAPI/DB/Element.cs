@@ -403,6 +403,10 @@ namespace Autodesk.Revit.DB
             { BuiltInParameter.STAIRS_BASE_OFFSET, "底部偏移" },
             { BuiltInParameter.STAIRS_TOP_OFFSET, "顶部偏移" },
             { BuiltInParameter.LOAD_CASE_ID, "荷载工况" },
+            { BuiltInParameter.LINE_COLOR, "颜色" },
+            { BuiltInParameter.TEXT_FONT, "文字字体" },
+            { BuiltInParameter.TEXT_SIZE, "文字大小" },
+            { BuiltInParameter.TEXT_WIDTH_SCALE, "宽度系数" },
         };
     }
 }

@@ -86,6 +86,10 @@ namespace Autodesk.Revit.DB
         LOAD_MOMENT_MX,
         LOAD_MOMENT_MY,
         LOAD_MOMENT_MZ,
+        LINE_COLOR,
+        TEXT_FONT,
+        TEXT_SIZE,
+        TEXT_WIDTH_SCALE,
     }
 
     public enum BuiltInCategory
