@@ -123,11 +123,6 @@ namespace Autodesk.Revit.DB
             return m_Status;
         }
 
-        public TransactionStatus GetStatus()
-        {
-            return m_Status;
-        }
-
         public void Dispose()
         {
         }

@@ -91,14 +91,11 @@ namespace Autodesk.Revit.DB
                 throw new ArgumentException("A prism needs at least one loop.");
             if (Math.Abs(height) < Line.ShortCurveTolerance)
                 throw new ArgumentException("The extrusion height is too small.");
+            if (loops.Any(l => l == null || l.NumberOfCurves() == 0 || l.IsOpen()))
+                throw new ArgumentException("Every prism loop must be closed.");
             double z = loops[0].First().GetEndPoint(0).Z;
-            foreach (CurveLoop loop in loops)
-            {
-                if (loop.NumberOfCurves() == 0 || loop.IsOpen())
-                    throw new ArgumentException("Every prism loop must be closed.");
-                if (loop.TessellatePoints().Any(p => Math.Abs(p.Z - z) > XYZ.VertexTolerance))
-                    throw new ArgumentException("The prism loops must lie in one horizontal plane.");
-            }
+            if (loops.Any(l => l.TessellatePoints().Any(p => Math.Abs(p.Z - z) > XYZ.VertexTolerance)))
+                throw new ArgumentException("The prism loops must lie in one horizontal plane.");
 
             Transform move = Transform.CreateTranslation(new XYZ(0, 0, height));
             List<CurveLoop> moved = loops.Select(l => l.CreateTransformed(move)).ToList();
