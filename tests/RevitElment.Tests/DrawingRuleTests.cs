@@ -64,7 +64,7 @@ namespace RevitElment.Tests
             NewProject(out Document doc);
             FormatException e = Assert.Throws<FormatException>(() => Import(doc, "衬图", 1, "# 注释", "", "LINE|1|35|0 0|1000 0", bad));
             Assert.Contains(" line 4: ", e.Message);
-            Assert.Empty(Of<DetailCurve>(doc));
+            Assert.Empty(All<DetailCurve>(doc));
         }
 
         // 垂足偏移为负（右侧）设上引线，否则下引线，长 |偏移| - 间隙 × 比例；反向时文字翻转
@@ -150,12 +150,12 @@ namespace RevitElment.Tests
         {
             NewProject(out Document doc);
             Assert.Null(new Hi_DrawDwyInfo(doc).DrawLineInfo(new Hi_DrawCurve { Cv = new Mi_Line(P(0, 0), P(4.9, 0)) }));
-            Assert.Empty(Of<DetailCurve>(doc));
+            Assert.Empty(All<DetailCurve>(doc));
             Hi_DrawText txt = new Hi_DrawText { TextPt = P(0, 0), strValue = "A", dHeight = 200 };
             FamilyInstance a = new Hi_DrawDwyInfo(doc).DrawLineText(txt), b = new Hi_DrawDwyInfo(doc).DrawLineText(txt);
             Assert.Equal(a.Symbol.Id, b.Symbol.Id);
-            Assert.Single(Of<Family>(doc), f => f.Name == "NORRATRO_单行文字_黑色");
-            Assert.Equal(2, Of<FamilyInstance>(doc).Count);
+            Assert.Single(All<Family>(doc), f => f.Name == "NORRATRO_单行文字_黑色");
+            Assert.Equal(2, All<FamilyInstance>(doc).Count);
         }
 
         // 已有的同名荷载工况沿用，设计荷载类型只建一次
@@ -166,8 +166,8 @@ namespace RevitElment.Tests
             ElementId mine = LoadCase.Create(doc, "恒载", LoadNature.Create(doc, "自定").Id, LoadCaseCategory.Dead).Id;
             Hi_RcLoadType types = new Hi_RcLoadType(cmd);
             Assert.Equal(mine, types.ReturnLoadCase(ENUM_RCLOADTYPE.EN_DEADLOAD).Id);
-            Assert.Equal("恒载|活载", Names(Of<LoadCase>(doc)));
-            Assert.Single(Of<AreaLoadType>(doc), t => t.Name == "结构-面荷载");
+            Assert.Equal("恒载|活载", Names(All<LoadCase>(doc)));
+            Assert.Single(All<AreaLoadType>(doc), t => t.Name == "结构-面荷载");
         }
 
         // 无宿主的门窗：Host 为 null
@@ -190,7 +190,7 @@ namespace RevitElment.Tests
             Assert.Empty(t.ReturnExistDoorSymbol());
             Assert.Empty(t.ReturnExistFloorType());
             Assert.Empty(Import(doc, "衬图", 1, "# 空图"));
-            Assert.DoesNotContain(Of<DimensionType>(doc), x => x.Name == "衬图尺寸标注");
+            Assert.DoesNotContain(All<DimensionType>(doc), x => x.Name == "衬图尺寸标注");
         }
 
         // 以 ratio 导入，略去“隐藏”层，返回带 flag 标记的图元

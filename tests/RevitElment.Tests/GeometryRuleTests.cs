@@ -17,21 +17,6 @@ namespace RevitElment.Tests
     {
         const double Ft = 304.8;
 
-        static List<T> All<T>(Document doc) where T : Element
-        {
-            return new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().ToList();
-        }
-
-        static T Named<T>(Document doc, string name) where T : Element
-        {
-            return All<T>(doc).Single(e => e.Name == name);
-        }
-
-        static Hi_RcLevel Lev(ExternalCommandData cmd, Document doc, string name)
-        {
-            return new Hi_RcLevel(cmd, Named<Level>(doc, name));
-        }
-
         static Hi_RcFloorType Flt(ExternalCommandData cmd, Document doc)
         {
             return new Hi_RcFloorType(cmd, Named<FloorType>(doc, "常规 - 150mm"));

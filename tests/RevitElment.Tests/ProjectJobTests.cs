@@ -24,8 +24,8 @@ namespace RevitElment.Tests
         {
             var cmd = NewProject(out Document doc);
             Hi_RcLoadType types = new Hi_RcLoadType(cmd);
-            Assert.Equal("恒载|活载", Names(Of<LoadNature>(doc)));
-            Assert.Equal("恒载|活载", Names(Of<LoadCase>(doc)));
+            Assert.Equal("恒载|活载", Names(All<LoadNature>(doc)));
+            Assert.Equal("恒载|活载", Names(All<LoadCase>(doc)));
             Assert.Equal("结构-面荷载|结构-线荷载|结构-点荷载", string.Join("|", new Element[]
                 { types.AreaLoadType(), types.LineLoadType(), types.PointLoadType() }.Select(t => doc.GetElement(t.Id).Name)));
 
@@ -33,14 +33,14 @@ namespace RevitElment.Tests
             new Hi_RcLoad(cmd, new Mi_Line(P(0, 0, 3000), P(6000, 0, 3000)), types, RC.EN_DEADLOAD).SetLineForce(2, 1, 5.0);
             new Hi_RcLoad(cmd, P(3000, 2000, 3000), types, RC.EN_DEADLOAD).SetPointLoadValue(0, 2, 10.0);
 
-            AreaLoad area = Of<AreaLoad>(doc).Single();
+            AreaLoad area = All<AreaLoad>(doc).Single();
             Assert.Equal(new[] { "0 0 3000", "6000 0 3000", "6000 4000 3000", "0 4000 3000" },
                 area.GetLoops().Single().Select(c => Mm(c.GetEndPoint(0))));
             Assert.Equal(-2.0 * Ft, area.get_Parameter(BIP.LOAD_AREA_FORCE_FZ1).AsDouble(), 6);
-            LineLoad line = Of<LineLoad>(doc).Single();
+            LineLoad line = All<LineLoad>(doc).Single();
             Assert.Equal("0 0 3000|6000 0 3000", Mm(line.StartPoint) + "|" + Mm(line.EndPoint));
             Assert.Equal(-5000, line.get_Parameter(BIP.LOAD_LINEAR_FORCE_FZ2).AsDouble(), 6);
-            PointLoad point = Of<PointLoad>(doc).Single();
+            PointLoad point = All<PointLoad>(doc).Single();
             Assert.Equal("3000 2000 3000", Mm(point.Point));
             Assert.Equal(10.0 / Ft * -1e6, point.get_Parameter(BIP.LOAD_FORCE_FZ).AsDouble(), 6);
             ElementId dead = types.ReturnLoadCase(RC.EN_DEADLOAD).Id;
@@ -52,7 +52,7 @@ namespace RevitElment.Tests
         public void J10_DoorAndWindowReadAndWriteTheirInstance()
         {
             var cmd = NewProject(out Document doc);
-            Level l2 = Lv(doc, "标高 2");
+            Level l2 = Named<Level>(doc, "标高 2");
             Wall wall = NewWall(doc, 0, 0, 6000, 0);
             FamilyInstance door = Place(doc, "900 x 2100mm", wall, 1000), window = Place(doc, "1200 x 1500mm", wall, 4000);
             Hi_RcDoor d = new Hi_RcDoor(cmd, door);
@@ -144,11 +144,11 @@ namespace RevitElment.Tests
         public void J14_ListsHoldExactlyTheMatchingElements()
         {
             var cmd = NewProject(out Document doc);
-            Hi_RcLevel lv = new Hi_RcLevel(cmd, Lv(doc, "标高 1"));
+            Hi_RcLevel lv = new Hi_RcLevel(cmd, Named<Level>(doc, "标高 1"));
             Wall w1 = NewWall(doc, 0, 0, 6000, 0);
             NewWall(doc, 0, 4000, 6000, 4000);
-            NewWall(doc, 0, 0, 0, 4000).WallType = Of<WallType>(doc).First(x => x.Name == "常规 - 300mm");
-            NewWall(doc, 6000, 0, 6000, 4000).WallType = Of<WallType>(doc).First(x => x.Kind == WallKind.Curtain);
+            NewWall(doc, 0, 0, 0, 4000).WallType = All<WallType>(doc).First(x => x.Name == "常规 - 300mm");
+            NewWall(doc, 6000, 0, 6000, 4000).WallType = All<WallType>(doc).First(x => x.Kind == WallKind.Curtain);
             Hi_RcTravelElement t = new Hi_RcTravelElement(cmd);
             Hi_RcFamilySymbol col = t.ReturnStructColumnSymbol().First(s => s.Symbol.Name == "400 x 400mm");
             new Hi_RcColumn(cmd, col, P(0, 0), lv);
@@ -159,7 +159,7 @@ namespace RevitElment.Tests
             new Hi_RcFloor(cmd, ft, new Mi_PolyCurve(Rect(0, 0, 3000, 4000)), lv);
             new Hi_RcFloor(cmd, ft, new Mi_PolyCurve(Rect(3000, 0, 6000, 4000)), lv);
             new Hi_RcAxis(cmd, "A", new Mi_Line(P(0, -1000), P(0, 5000)));
-            TextNote note = TextNote.Create(doc, doc.ActiveView.Id, XYZ.Zero, "说明", new TextNoteOptions(Of<TextNoteType>(doc).First().Id));
+            TextNote note = TextNote.Create(doc, doc.ActiveView.Id, XYZ.Zero, "说明", new TextNoteOptions(All<TextNoteType>(doc).First().Id));
 
             Assert.Equal(3, t.ReturnWall().Count);
             Assert.Equal("常规 - 200mm|常规 - 300mm", Names(t.ReturnExistWallType().Select(x => x.wallType)));
@@ -182,7 +182,7 @@ namespace RevitElment.Tests
         {
             NewProject(out Document doc);
             View plan = doc.ActiveView;
-            TextNote own = TextNote.Create(doc, plan.Id, XYZ.Zero, "用户", new TextNoteOptions(Of<TextNoteType>(doc).First().Id));
+            TextNote own = TextNote.Create(doc, plan.Id, XYZ.Zero, "用户", new TextNoteOptions(All<TextNoteType>(doc).First().Id));
             Hi_RcCreateDwy dwy = new Hi_RcCreateDwy(doc, Dwy("OBJ|1|255 0 0|墙线", "OBJ|2|0 0 255|辅助",
                 "LINE|1|35|0 0|1000 0", "LINE|2|35|0 0|0 -1000", "ARC|1|18|1000 0|0 1000|0 0", "ARC|1|18|500 0|500 0|0 0",
                 "PLINE|1|35|0|0 500|1000 500|1000 1500", "HATCH|1|0 0|100 0|100 100|0 100",
@@ -200,7 +200,7 @@ namespace RevitElment.Tests
 
             dwy.DeleteLinerPic("衬图");
             Assert.All(drawn, e => Assert.Null(doc.GetElement(e.Id)));
-            Assert.Same(own, Of<TextNote>(doc).Single());
+            Assert.Same(own, All<TextNote>(doc).Single());
         }
 
         [Fact]
@@ -232,18 +232,13 @@ namespace RevitElment.Tests
             Assert.Equal("DetailCurve:7|Dimension:1|FamilyInstance:3|FilledRegion:1", Kinds(new FilteredElementCollector(doc, plan.Id)
                 .Where(e => e is DetailCurve || e is Dimension || e is FamilyInstance || e is FilledRegion)));
 
-            ViewPlan plan2 = ViewPlan.Create(doc, plan.GetTypeId(), Lv(doc, "标高 2").Id);
+            ViewPlan plan2 = ViewPlan.Create(doc, plan.GetTypeId(), Named<Level>(doc, "标高 2").Id);
             draw.SetCurrentView(plan2);
             draw.DrawLineInfo(new Hi_DrawCurve { Cv = new Mi_Line(P(0, 0), P(1000, 0)) });
             Assert.Single(new FilteredElementCollector(doc, plan2.Id).OfClass(typeof(DetailCurve)));
         }
 
         // ---- 共用 ----
-
-        internal static List<T> Of<T>(Document doc) where T : Element
-        {
-            return new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().ToList();
-        }
 
         internal static string Names(IEnumerable<Element> es)
         {
@@ -278,29 +273,24 @@ namespace RevitElment.Tests
             return new FilteredElementCollector(doc, view.Id).Where(e => Hi_TPara.GetElementEntity(e, flag, flag) == flag).ToList();
         }
 
-        internal static Level Lv(Document doc, string name)
-        {
-            return Of<Level>(doc).Single(l => l.Name == name);
-        }
-
         internal static FamilySymbol Sym(Document doc, string name)
         {
-            FamilySymbol s = Of<FamilySymbol>(doc).Single(x => x.Name == name);
+            FamilySymbol s = All<FamilySymbol>(doc).Single(x => x.Name == name);
             s.Activate();
             return s;
         }
 
         internal static Wall NewWall(Document doc, double x0, double y0, double x1, double y1)
         {
-            return Wall.Create(doc, Line.CreateBound(Xyz(x0, y0), Xyz(x1, y1)), Lv(doc, "标高 1").Id, false);
+            return Wall.Create(doc, Line.CreateBound(Xyz(x0, y0), Xyz(x1, y1)), Named<Level>(doc, "标高 1").Id, false);
         }
 
         // 墙上 x 处的门窗；host 为 null 时不带宿主
         internal static FamilyInstance Place(Document doc, string type, Wall host, double x)
         {
             return host == null
-                ? doc.Create.NewFamilyInstance(Xyz(x, 0), Sym(doc, type), Lv(doc, "标高 1"), StructuralType.NonStructural)
-                : doc.Create.NewFamilyInstance(Xyz(x, 0), Sym(doc, type), host, Lv(doc, "标高 1"), StructuralType.NonStructural);
+                ? doc.Create.NewFamilyInstance(Xyz(x, 0), Sym(doc, type), Named<Level>(doc, "标高 1"), StructuralType.NonStructural)
+                : doc.Create.NewFamilyInstance(Xyz(x, 0), Sym(doc, type), host, Named<Level>(doc, "标高 1"), StructuralType.NonStructural);
         }
 
         // 标高 1 至标高 2 的楼梯：runs 跑直梯段并排于 x0 起，两跑时加平台
@@ -308,7 +298,7 @@ namespace RevitElment.Tests
         {
             using (StairsEditScope scope = new StairsEditScope(doc, "楼梯"))
             {
-                ElementId id = scope.Start(Lv(doc, "标高 1").Id, Lv(doc, "标高 2").Id);
+                ElementId id = scope.Start(Named<Level>(doc, "标高 1").Id, Named<Level>(doc, "标高 2").Id);
                 for (int i = 0; i < runs; i++)
                 {
                     double x = x0 + 1200 * i, y0 = i % 2 == 0 ? 0 : 2240;

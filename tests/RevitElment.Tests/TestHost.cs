@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using RevitGeo;
@@ -18,6 +19,21 @@ namespace RevitElment.Tests
             Autodesk.Revit.ApplicationServices.Application app = new Autodesk.Revit.ApplicationServices.Application();
             doc = app.NewProjectDocument(UnitSystem.Metric);
             return new ExternalCommandData(new UIApplication(app));
+        }
+
+        public static List<T> All<T>(Document doc) where T : Element
+        {
+            return new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().ToList();
+        }
+
+        public static T Named<T>(Document doc, string name) where T : Element
+        {
+            return All<T>(doc).Single(e => e.Name == name);
+        }
+
+        public static Hi_RcLevel Lev(ExternalCommandData cmd, Document doc, string name)
+        {
+            return new Hi_RcLevel(cmd, Named<Level>(doc, name));
         }
 
         public static Mi_XYZ P(double x, double y, double z = 0)
