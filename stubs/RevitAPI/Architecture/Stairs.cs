@@ -217,7 +217,6 @@ namespace Autodesk.Revit.DB.Architecture
             run.m_Location = locationPath;
             run.m_Justification = justification;
             run.m_Treads = treads;
-            run.BaseElevation = locationPath.GetEndPoint(0).Z;
             run.ActualRunWidth = stairs.StairsType.MinRunWidth;
             run.Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_StairsRuns);
             document.AddElement(run);
@@ -230,7 +229,7 @@ namespace Autodesk.Revit.DB.Architecture
             get { return Document.GetElement(m_StairsId) as Stairs; }
         }
 
-        public double ActualRunWidth { get; set; }
+        public double ActualRunWidth { get; internal set; }
 
         public int ActualTreadsNumber
         {
@@ -240,14 +239,6 @@ namespace Autodesk.Revit.DB.Architecture
         internal int ActualRisersNumber
         {
             get { return m_Treads + 1; }
-        }
-
-        // 相对楼梯底部高程
-        internal double BaseElevation { get; private set; }
-
-        public double TopElevation
-        {
-            get { return BaseElevation + Height; }
         }
 
         public double Height
@@ -297,14 +288,11 @@ namespace Autodesk.Revit.DB.Architecture
             StairsLanding landing = new StairsLanding();
             landing.m_StairsId = stairsId;
             landing.m_Boundary = curveLoop.Select(c => ModelShapes.WithZ(c, baseElevation)).ToList();
-            landing.BaseElevation = baseElevation;
             landing.Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_StairsLandings);
             document.AddElement(landing);
             stairs.AddLanding(landing);
             return landing;
         }
-
-        internal double BaseElevation { get; private set; }
 
         public CurveLoop GetFootprintBoundary()
         {
@@ -334,10 +322,7 @@ namespace Autodesk.Revit.DB
         public StairsEditScope(Document document, string transactionName)
         {
             m_Doc = document;
-            TransactionName = transactionName;
         }
-
-        internal string TransactionName { get; private set; }
 
         internal bool IsActive { get; private set; }
 

@@ -22,9 +22,9 @@ namespace Autodesk.Revit.DB
             FamilyCreate = isFamily ? new Autodesk.Revit.Creation.FamilyItemFactory(this) : null;
         }
 
-        public Autodesk.Revit.ApplicationServices.Application Application { get; private set; }
-        public bool IsFamilyDocument { get; private set; }
-        public string Title { get; internal set; }
+        internal Autodesk.Revit.ApplicationServices.Application Application { get; private set; }
+        internal bool IsFamilyDocument { get; private set; }
+        internal string Title { get; set; }
         public Settings Settings { get; private set; }
         public Autodesk.Revit.Creation.Document Create { get; private set; }
         public Autodesk.Revit.Creation.FamilyItemFactory FamilyCreate { get; private set; }
@@ -90,7 +90,6 @@ namespace Autodesk.Revit.DB
     {
         Uninitialized,
         Started,
-        RolledBack,
         Committed
     }
 
@@ -100,12 +99,7 @@ namespace Autodesk.Revit.DB
 
         public Transaction(Document document, string name)
         {
-            Document = document;
-            Name = name;
         }
-
-        internal Document Document { get; private set; }
-        public string Name { get; private set; }
 
         public TransactionStatus Start()
         {
@@ -222,7 +216,7 @@ namespace Autodesk.Revit.DB
             GraphicsStyle style;
             if (!m_Styles.TryGetValue(graphicsStyleType, out style))
             {
-                style = m_Doc.AddElement(new GraphicsStyle(this, graphicsStyleType));
+                style = m_Doc.AddElement(new GraphicsStyle(this));
                 m_Styles[graphicsStyleType] = style;
             }
             return style;
@@ -232,11 +226,6 @@ namespace Autodesk.Revit.DB
     public class CategoryNameMap : IEnumerable
     {
         readonly ArrayList m_Items = new ArrayList();
-
-        public int Size
-        {
-            get { return m_Items.Count; }
-        }
 
         public bool Contains(string key)
         {
@@ -264,14 +253,12 @@ namespace Autodesk.Revit.DB
 
     public class GraphicsStyle : Element
     {
-        internal GraphicsStyle(Category category, GraphicsStyleType type)
+        internal GraphicsStyle(Category category)
         {
             GraphicsStyleCategory = category;
-            GraphicsStyleType = type;
         }
 
         public Category GraphicsStyleCategory { get; private set; }
-        public GraphicsStyleType GraphicsStyleType { get; private set; }
 
         public override string Name
         {
@@ -349,7 +336,7 @@ namespace Autodesk.Revit.DB
 
     public abstract class ElementFilter
     {
-        public abstract bool PassesElement(Element element);
+        internal abstract bool PassesElement(Element element);
     }
 
     public class ElementClassFilter : ElementFilter
@@ -361,7 +348,7 @@ namespace Autodesk.Revit.DB
             m_Type = type;
         }
 
-        public override bool PassesElement(Element element)
+        internal override bool PassesElement(Element element)
         {
             return m_Type.IsInstanceOfType(element);
         }

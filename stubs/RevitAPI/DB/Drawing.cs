@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -82,8 +81,6 @@ namespace Autodesk.Revit.DB
 
     public class FilledRegion : Element
     {
-        internal List<CurveLoop> m_Boundaries;
-
         internal FilledRegion()
         {
         }
@@ -103,7 +100,6 @@ namespace Autodesk.Revit.DB
                     throw new ArgumentException("A boundary loop is not closed.", "boundaries");
             }
             FilledRegion region = new FilledRegion();
-            region.m_Boundaries = boundaries.ToList();
             region.m_TypeId = typeId;
             region.m_OwnerViewId = view.Id;
             region.Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_DetailComponents);
@@ -115,7 +111,7 @@ namespace Autodesk.Revit.DB
     {
         readonly List<Reference> m_Items = new List<Reference>();
 
-        public int Size
+        internal int Size
         {
             get { return m_Items.Count; }
         }
@@ -129,11 +125,6 @@ namespace Autodesk.Revit.DB
         {
             return m_Items.GetEnumerator();
         }
-
-        internal Reference this[int index]
-        {
-            get { return m_Items[index]; }
-        }
     }
 
     public class DimensionType : ElementType
@@ -146,17 +137,12 @@ namespace Autodesk.Revit.DB
     public class Dimension : Element
     {
         string m_ValueOverride = "";
-        internal List<Reference> m_References = new List<Reference>();
-        internal Line m_Line;
 
         internal Dimension()
         {
         }
 
         public bool IsLocked { get; set; }
-
-        // 测量值(英尺)；多段或无法测量的标注为 null
-        public double? Value { get; internal set; }
 
         public string ValueOverride
         {
@@ -191,8 +177,6 @@ namespace Autodesk.Revit.DB
         public TextNoteOptions(ElementId typeId)
         {
             TypeId = typeId;
-            HorizontalAlignment = HorizontalTextAlignment.Left;
-            VerticalAlignment = VerticalTextAlignment.Top;
         }
 
         internal ElementId TypeId { get; private set; }
@@ -204,10 +188,6 @@ namespace Autodesk.Revit.DB
     public class TextNote : Element
     {
         string m_Text;
-
-        internal HorizontalTextAlignment m_HorizontalAlignment;
-        internal VerticalTextAlignment m_VerticalAlignment;
-        internal double m_Rotation;
 
         internal TextNote()
         {
@@ -240,9 +220,6 @@ namespace Autodesk.Revit.DB
             TextNote note = new TextNote();
             note.Text = text;
             note.Coord = position;
-            note.m_HorizontalAlignment = options.HorizontalAlignment;
-            note.m_VerticalAlignment = options.VerticalAlignment;
-            note.m_Rotation = options.Rotation;
             note.m_TypeId = options.TypeId;
             note.m_OwnerViewId = view.Id;
             note.Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_TextNotes);
@@ -253,8 +230,6 @@ namespace Autodesk.Revit.DB
     // 绘图共用的检查与取值
     static class DetailRules
     {
-        internal const double Tolerance = 1e-9;
-
         // 可在其中绘制二维图元的视图(非三维视图)
         internal static View DrawingView(Document doc, ElementId viewId)
         {
@@ -399,20 +374,8 @@ namespace Autodesk.Revit.Creation
             if (references == null || references.Size < 2)
                 throw new ArgumentException("A dimension needs at least two references.", "references");
             Dimension dim = new Dimension();
-            dim.m_Line = line;
             foreach (Reference r in references)
-            {
                 DetailRules.CheckReference(r, "references", true);
-                dim.m_References.Add(r);
-            }
-            if (references.Size == 2)
-            {
-                XYZ p0 = references[0].GetEndPoint();
-                XYZ p1 = references[1].GetEndPoint();
-                // 沿尺寸线方向的距离
-                if (p0 != null && p1 != null)
-                    dim.Value = Math.Abs(p1.Subtract(p0).DotProduct(line.Direction));
-            }
             if (dimensionType != null)
                 dim.m_TypeId = dimensionType.Id;
             dim.m_OwnerViewId = view.Id;

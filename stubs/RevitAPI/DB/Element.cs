@@ -63,7 +63,6 @@ namespace Autodesk.Revit.DB
 
     public enum StorageType
     {
-        None,
         Integer,
         Double,
         String,
@@ -103,7 +102,7 @@ namespace Autodesk.Revit.DB
         public Definition Definition { get; private set; }
         public StorageType StorageType { get; private set; }
 
-        public bool IsReadOnly
+        internal bool IsReadOnly
         {
             get { return m_Compute != null; }
         }
@@ -284,13 +283,6 @@ namespace Autodesk.Revit.DB
         internal Parameter AddComputed(BuiltInParameter bip, StorageType type, Func<object> compute)
         {
             Parameter p = AddParameter(bip, type, null);
-            p.m_Compute = compute;
-            return p;
-        }
-
-        internal Parameter AddComputed(string name, StorageType type, Func<object> compute)
-        {
-            Parameter p = AddParameter(name, type, null);
             p.m_Compute = compute;
             return p;
         }

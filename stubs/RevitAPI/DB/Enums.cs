@@ -182,8 +182,7 @@ namespace Autodesk.Revit.DB
 
     public enum GraphicsStyleType
     {
-        Projection,
-        Cut
+        Projection
     }
 
     public enum BuiltInParameterGroup
@@ -197,7 +196,6 @@ namespace Autodesk.Revit.DB
         Invalid,
         Text,
         Integer,
-        Number,
         Length,
         Angle,
         Material,
@@ -206,21 +204,15 @@ namespace Autodesk.Revit.DB
 
     public enum WallKind
     {
-        Unknown = -1,
         Basic,
         Curtain,
-        Stacked,
     }
 
     public enum MaterialFunctionAssignment
     {
-        None,
         Structure,
-        Substrate,
-        Insulation,
         Finish1,
         Finish2,
-        Membrane,
     }
 
     public enum ViewFamily
@@ -234,22 +226,16 @@ namespace Autodesk.Revit.DB
 
     public enum ViewDetailLevel
     {
-        Undefined,
-        Coarse,
-        Medium,
         Fine,
     }
 
     public enum ProfilePlaneLocation
     {
-        Start,
         Middle,
-        End,
     }
 
     public enum UnitSystem
     {
-        Imperial,
         Metric,
     }
 }
@@ -262,8 +248,6 @@ namespace Autodesk.Revit.DB.Structure
         Beam,
         Brace,
         Column,
-        Footing,
-        UnknownFraming,
     }
 
     public enum LoadCaseCategory

@@ -18,8 +18,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             m_Fields = fields;
         }
 
-        public Guid GUID { get; private set; }
-        public string SchemaName { get; private set; }
+        internal Guid GUID { get; private set; }
+        internal string SchemaName { get; private set; }
 
         public static Schema Lookup(Guid guid)
         {
@@ -116,7 +116,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
 
         // 无效的实体(元素上没有该架构的数据时得到)
-        public Entity()
+        internal Entity()
         {
         }
 
@@ -127,7 +127,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             Schema = schema;
         }
 
-        public Schema Schema { get; private set; }
+        internal Schema Schema { get; private set; }
 
         public bool IsValid()
         {

@@ -179,9 +179,6 @@ namespace Autodesk.Revit.DB
 
     public class FamilyParameter
     {
-        // 关联到此族参数的图元参数
-        internal readonly List<Parameter> m_Associated = new List<Parameter>();
-
         internal FamilyParameter(string name, ParameterType type, bool isInstance)
         {
             Definition = new Definition(name);
@@ -232,7 +229,7 @@ namespace Autodesk.Revit.DB
             return p;
         }
 
-        // 图元参数由族参数驱动；familyParameter 为 null 时解除关联
+        // 图元参数由族参数驱动：替身只检查二者能否关联(关联无处读取)
         public void AssociateElementParameterToFamilyParameter(Parameter elementParameter, FamilyParameter familyParameter)
         {
             if (elementParameter == null)
@@ -244,10 +241,6 @@ namespace Autodesk.Revit.DB
             if (familyParameter != null && familyParameter.StorageType != elementParameter.StorageType)
                 throw new ArgumentException("The family parameter " + familyParameter.Definition.Name + " (" + familyParameter.StorageType
                     + ") cannot drive the element parameter " + elementParameter.Definition.Name + " (" + elementParameter.StorageType + ").");
-            foreach (FamilyParameter p in m_Parameters)
-                p.m_Associated.Remove(elementParameter);
-            if (familyParameter != null)
-                familyParameter.m_Associated.Add(elementParameter);
         }
     }
 
@@ -260,27 +253,22 @@ namespace Autodesk.Revit.DB
 
     public class CurveLoopsProfile : SweepProfile
     {
-        internal CurveLoopsProfile(CurveArrArray profile)
+        internal CurveLoopsProfile()
         {
-            m_Profile = profile;
         }
-
-        internal CurveArrArray m_Profile;
     }
 
     // 族中的实心/空心拉伸
     public class Extrusion : Element
     {
-        internal Extrusion(bool isSolid, List<CurveLoop> loops, SketchPlane sketchPlane, double end)
+        internal Extrusion(List<CurveLoop> loops, SketchPlane sketchPlane, double end)
         {
-            m_IsSolid = isSolid;
             m_Loops = loops;
             m_SketchPlane = sketchPlane;
             m_End = end;
             AddParameter(BuiltInParameter.MATERIAL_ID_PARAM, StorageType.ElementId, ElementId.InvalidElementId);
         }
 
-        internal bool m_IsSolid;
         internal List<CurveLoop> m_Loops;
         internal SketchPlane m_SketchPlane;
         internal double m_End;
@@ -299,24 +287,10 @@ namespace Autodesk.Revit.DB
     // 族中的放样
     public class Sweep : Element
     {
-        internal Sweep(bool isSolid, CurveArray path, SketchPlane pathPlane, SweepProfile profile, int profileLocationCurveIndex,
-            ProfilePlaneLocation profilePlaneLocation)
+        internal Sweep()
         {
-            m_IsSolid = isSolid;
-            m_Path = path;
-            m_PathPlane = pathPlane;
-            m_Profile = profile;
-            m_ProfileCurveIndex = profileLocationCurveIndex;
-            m_ProfilePlaneLocation = profilePlaneLocation;
             AddParameter(BuiltInParameter.MATERIAL_ID_PARAM, StorageType.ElementId, ElementId.InvalidElementId);
         }
-
-        internal bool m_IsSolid;
-        internal CurveArray m_Path;
-        internal SketchPlane m_PathPlane;
-        internal SweepProfile m_Profile;
-        internal int m_ProfileCurveIndex;
-        internal ProfilePlaneLocation m_ProfilePlaneLocation;
     }
 
     public partial class Document
@@ -466,7 +440,7 @@ namespace Autodesk.Revit.Creation
                 throw new ArgumentNullException("curveLoops");
             if (curveLoops.Size == 0)
                 throw new ArgumentException("The profile holds no loop.", "curveLoops");
-            return new CurveLoopsProfile(curveLoops);
+            return new CurveLoopsProfile();
         }
     }
 
@@ -509,7 +483,7 @@ namespace Autodesk.Revit.Creation
             if (loops.Count == 0)
                 throw new ArgumentException("The profile holds no loop.", "profile");
             loops = loops.OrderByDescending(Extent).ToList();
-            Extrusion extrusion = new Extrusion(isSolid, loops, sketchPlane, end);
+            Extrusion extrusion = new Extrusion(loops, sketchPlane, end);
             extrusion.Category = FamilyCategory();
             return m_Doc.AddElement(extrusion);
         }
@@ -527,7 +501,7 @@ namespace Autodesk.Revit.Creation
                 throw new ArgumentException("The path is empty.", "path");
             if (profileLocationCurveIndex < 0 || profileLocationCurveIndex >= path.Size)
                 throw new ArgumentOutOfRangeException("profileLocationCurveIndex");
-            Sweep sweep = new Sweep(isSolid, path, pathPlane, profile, profileLocationCurveIndex, profilePlaneLocation);
+            Sweep sweep = new Sweep();
             sweep.Category = FamilyCategory();
             return m_Doc.AddElement(sweep);
         }
@@ -540,8 +514,6 @@ namespace Autodesk.Revit.Creation
             DetailRules.CheckReference(reference1, "reference1", false);
             DetailRules.CheckReference(reference2, "reference2", false);
             Dimension dim = new Dimension();
-            dim.m_References.Add(reference1);
-            dim.m_References.Add(reference2);
             dim.m_OwnerViewId = view.Id;
             dim.Category = m_Doc.Settings.Categories.get_Item(BuiltInCategory.OST_Dimensions);
             return m_Doc.AddElement(dim);

@@ -43,12 +43,12 @@ namespace Autodesk.Revit.DB
             get { return m_Z; }
         }
 
-        public static XYZ BasisX
+        internal static XYZ BasisX
         {
             get { return new XYZ(1, 0, 0); }
         }
 
-        public static XYZ BasisY
+        internal static XYZ BasisY
         {
             get { return new XYZ(0, 1, 0); }
         }
@@ -136,27 +136,20 @@ namespace Autodesk.Revit.DB
     public class UV
     {
         readonly double m_U;
-        readonly double m_V;
 
         public UV()
-            : this(0, 0)
+            : this(0)
         {
         }
 
-        internal UV(double u, double v)
+        internal UV(double u)
         {
             m_U = u;
-            m_V = v;
         }
 
         internal double U
         {
             get { return m_U; }
-        }
-
-        internal double V
-        {
-            get { return m_V; }
         }
     }
 
@@ -188,21 +181,6 @@ namespace Autodesk.Revit.DB
             return new Transform(vector, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
         }
 
-        // 绕过 point、方向为 axis 的轴逆时针(右手)旋转 angle 弧度
-        internal static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ point)
-        {
-            XYZ k = axis.Normalize();
-            Func<XYZ, XYZ> rotate = v => v * Math.Cos(angle)
-                                         + k.CrossProduct(v) * Math.Sin(angle)
-                                         + k * (k.DotProduct(v) * (1 - Math.Cos(angle)));
-            XYZ bx = rotate(XYZ.BasisX);
-            XYZ by = rotate(XYZ.BasisY);
-            XYZ bz = rotate(XYZ.BasisZ);
-            // 原点：point - R(point)
-            XYZ origin = point.Subtract(bx * point.X + by * point.Y + bz * point.Z);
-            return new Transform(origin, bx, by, bz);
-        }
-
         internal XYZ OfVector(XYZ v)
         {
             return BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;
@@ -211,12 +189,6 @@ namespace Autodesk.Revit.DB
         internal XYZ OfPoint(XYZ p)
         {
             return Origin + OfVector(p);
-        }
-
-        // this * right：先做 right，再做 this
-        internal Transform Multiply(Transform right)
-        {
-            return new Transform(OfPoint(right.Origin), OfVector(right.BasisX), OfVector(right.BasisY), OfVector(right.BasisZ));
         }
     }
 
@@ -296,14 +268,9 @@ namespace Autodesk.Revit.DB
             return new Line(endpoint1, endpoint2);
         }
 
-        public XYZ Direction
+        internal XYZ Direction
         {
             get { return m_End1.Subtract(m_End0).Normalize(); }
-        }
-
-        public XYZ Origin
-        {
-            get { return m_End0; }
         }
 
         public override bool IsCyclic
@@ -427,22 +394,6 @@ namespace Autodesk.Revit.DB
             get { return m_XDir.CrossProduct(m_YDir); }
         }
 
-        internal XYZ XDirection
-        {
-            get { return m_XDir; }
-        }
-
-        internal XYZ YDirection
-        {
-            get { return m_YDir; }
-        }
-
-        // 圆心角 (0, 2π)
-        internal double Sweep
-        {
-            get { return m_Sweep; }
-        }
-
         public override bool IsCyclic
         {
             get { return true; }
@@ -529,11 +480,11 @@ namespace Autodesk.Revit.DB
             return new Plane(origin, x, n.CrossProduct(x));
         }
 
-        public XYZ Origin { get; private set; }
-        public XYZ XVec { get; private set; }
-        public XYZ YVec { get; private set; }
+        internal XYZ Origin { get; private set; }
+        internal XYZ XVec { get; private set; }
+        internal XYZ YVec { get; private set; }
 
-        public XYZ Normal
+        internal XYZ Normal
         {
             get { return XVec.CrossProduct(YVec); }
         }
@@ -569,7 +520,7 @@ namespace Autodesk.Revit.DB
             return loop;
         }
 
-        public void Append(Curve curve)
+        internal void Append(Curve curve)
         {
             if (curve == null)
                 throw new ArgumentNullException("curve");
@@ -751,7 +702,7 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public int Size
+        internal int Size
         {
             get { return m_Items.Count; }
         }
@@ -782,14 +733,9 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public int Size
+        internal int Size
         {
             get { return m_Items.Count; }
-        }
-
-        public CurveArray this[int index]
-        {
-            get { return m_Items[index]; }
         }
 
         public void Append(CurveArray curveArray)
@@ -826,11 +772,6 @@ namespace Autodesk.Revit.DB
 
         // 所指的图元(几何不属于任何图元时为 null)
         internal Element Element { get; private set; }
-
-        internal ElementId ElementId
-        {
-            get { return Element == null ? ElementId.InvalidElementId : Element.Id; }
-        }
 
         // 所指的几何对象(面或曲线)；指向整个图元时为 null
         internal GeometryObject GeometryObject { get; private set; }

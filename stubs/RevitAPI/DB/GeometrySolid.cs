@@ -38,10 +38,9 @@ namespace Autodesk.Revit.DB
     {
         public Options()
         {
-            DetailLevel = ViewDetailLevel.Undefined;
         }
 
-        public bool ComputeReferences { get; set; }
+        public bool ComputeReferences { internal get; set; }
         public ViewDetailLevel DetailLevel { get; set; }
     }
 
@@ -166,12 +165,6 @@ namespace Autodesk.Revit.DB
                 return new EdgeArrayArray(m_Loops.Select(l => new EdgeArray(l.Select(c => new Edge(c)))));
             }
         }
-
-        // 边界回路：第一个为外轮廓
-        internal IList<CurveLoop> Loops
-        {
-            get { return m_Loops; }
-        }
     }
 
     public class PlanarFace : Face
@@ -211,12 +204,6 @@ namespace Autodesk.Revit.DB
             if (point == null)
                 throw new ArgumentNullException("point");
             return m_Normal;
-        }
-
-        // 面上一点：外轮廓的起点
-        internal XYZ Origin
-        {
-            get { return m_Loops[0].First().GetEndPoint(0); }
         }
     }
 
@@ -300,16 +287,6 @@ namespace Autodesk.Revit.DB
         internal FaceArray(IEnumerable<Face> faces)
         {
             m_Items = faces.ToList();
-        }
-
-        internal int Size
-        {
-            get { return m_Items.Count; }
-        }
-
-        internal Face this[int index]
-        {
-            get { return m_Items[index]; }
         }
 
         public IEnumerator GetEnumerator()

@@ -17,11 +17,9 @@ namespace Autodesk.Revit.DB
             if (outerLoopVertices.Count < 3 || outerLoopVertices.Any(p => p == null))
                 throw new ArgumentException("A face needs at least three vertices.");
             Vertices = outerLoopVertices.ToList();
-            MaterialId = materialId;
         }
 
         internal IList<XYZ> Vertices { get; private set; }
-        internal ElementId MaterialId { get; private set; }
     }
 
     public class TessellatedShapeBuilder

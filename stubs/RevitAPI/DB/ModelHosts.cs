@@ -128,7 +128,6 @@ namespace Autodesk.Revit.DB
             wall.AddParameter(BuiltInParameter.WALL_TOP_OFFSET, StorageType.Double, 0.0);
             wall.AddParameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM, StorageType.Double, 3000 / 304.8);
             wall.AddComputed(BuiltInParameter.ELEM_TYPE_PARAM, StorageType.ElementId, () => wall.m_TypeId);
-            wall.IsStructural = structural;
             return document.AddElement(wall);
         }
 
@@ -142,8 +141,6 @@ namespace Autodesk.Revit.DB
                 m_TypeId = value.Id;
             }
         }
-
-        internal bool IsStructural { get; private set; }
 
         // 实例名称即类型名称
         public override string Name

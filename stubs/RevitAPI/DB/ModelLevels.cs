@@ -60,7 +60,7 @@ namespace Autodesk.Revit.DB
             Scale = 100;
         }
 
-        public int Scale { get; set; }
+        public int Scale { get; private set; }
 
         internal ViewFamily m_ViewFamily = ViewFamily.Invalid;
 

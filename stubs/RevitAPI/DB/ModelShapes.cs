@@ -140,12 +140,6 @@ namespace Autodesk.Revit.DB
             return new XYZ(x, y, z);
         }
 
-        // 平面内带符号面积(逆时针为正)
-        internal static double SignedAreaXY(IEnumerable<Curve> loop)
-        {
-            return Newell(Samples(loop)).Z / 2;
-        }
-
         // 点在直线(XY)上的垂足，Z 保持
         internal static XYZ ProjectXY(XYZ p, Line line)
         {

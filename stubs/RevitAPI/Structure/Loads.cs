@@ -29,9 +29,6 @@ namespace Autodesk.Revit.DB.Structure
         {
         }
 
-        internal ElementId NatureId { get; private set; }
-        internal LoadCaseCategory LoadCaseCategory { get; private set; }
-
         // 同名的荷载工况已存在时返回 null(本项目代码随后按名称查找已有的工况)
         public static LoadCase Create(Document document, string name, ElementId natureId, LoadCaseCategory loadCaseCategory)
         {
@@ -42,8 +39,6 @@ namespace Autodesk.Revit.DB.Structure
             if (document.Elements.OfType<LoadCase>().Any(c => c.Name == name))
                 return null;
             LoadCase loadCase = new LoadCase { Name = name };
-            loadCase.NatureId = natureId;
-            loadCase.LoadCaseCategory = loadCaseCategory;
             loadCase.Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_LoadCases);
             return document.AddElement(loadCase);
         }

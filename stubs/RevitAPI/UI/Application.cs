@@ -95,7 +95,7 @@ namespace Autodesk.Revit.UI
 
     public class UIDocument
     {
-        public UIDocument(Document document)
+        internal UIDocument(Document document)
         {
             Document = document;
         }
