@@ -48,15 +48,10 @@ namespace RevitTool
         {
             if (string.IsNullOrEmpty(name) || name == "NULL")
                 name = "填充_" + color.Red + "_" + color.Green + "_" + color.Blue;
-            List<FilledRegionType> types = new FilteredElementCollector(doc).OfClass(typeof(FilledRegionType))
-                .Cast<FilledRegionType>().ToList();
-            FilledRegionType type = types.FirstOrDefault(t => t.Name == name);
-            if (type != null)
-                return type;
-            if (types.Count == 0)
-                throw new InvalidOperationException("文档中没有填充区域类型可复制。");
-            type = (FilledRegionType)types[0].Duplicate(name);
-            type.ForegroundPatternColor = color;
+            bool created;
+            FilledRegionType type = FindOrDuplicateType<FilledRegionType>(doc, name, out created);
+            if (created)
+                type.ForegroundPatternColor = color;
             return type;
         }
 
@@ -70,20 +65,26 @@ namespace RevitTool
         // 尺寸标注类型：同名的复用，否则复制已有类型；再设颜色、字体、字高（图纸 mm）、宽度系数
         public static DimensionType CreateDimensionType(Document doc, string name, Color color, string font, double textSize, double widthFactor)
         {
-            List<DimensionType> types = new FilteredElementCollector(doc).OfClass(typeof(DimensionType))
-                .Cast<DimensionType>().ToList();
-            DimensionType type = types.FirstOrDefault(t => t.Name == name);
-            if (type == null)
-            {
-                if (types.Count == 0)
-                    throw new InvalidOperationException("文档中没有尺寸标注类型可复制。");
-                type = (DimensionType)types[0].Duplicate(name);
-            }
+            bool created;
+            DimensionType type = FindOrDuplicateType<DimensionType>(doc, name, out created);
             Hi_TPara.SetParaValue(type, BuiltInParameter.LINE_COLOR, Hi_TDwPublic.RGBToInt(color.Red, color.Green, color.Blue));
             Hi_TPara.SetParaValue(type, BuiltInParameter.TEXT_FONT, font);
             Hi_TPara.SetParaValue(type, BuiltInParameter.TEXT_SIZE, Hi_TGeo.British(textSize));
             Hi_TPara.SetParaValue(type, BuiltInParameter.TEXT_WIDTH_SCALE, widthFactor);
             return type;
+        }
+
+        // 同名的类型复用，否则复制文档中第一个同类类型并改名
+        internal static T FindOrDuplicateType<T>(Document doc, string name, out bool created) where T : ElementType
+        {
+            List<T> types = new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().ToList();
+            T type = types.FirstOrDefault(t => t.Name == name);
+            created = type == null;
+            if (type != null)
+                return type;
+            if (types.Count == 0)
+                throw new InvalidOperationException("文档中没有 " + typeof(T).Name + " 类型可复制。");
+            return (T)types[0].Duplicate(name);
         }
 
         // 活动视图中 p1-p2 (mm) 的线性尺寸标注，显示 text

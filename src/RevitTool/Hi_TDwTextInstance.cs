@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -43,15 +42,10 @@ namespace RevitTool
         {
             double mm = SIZE_MM[(int)size];
             string name = "NORRATRO_" + mm.ToString(CultureInfo.InvariantCulture) + "mm";
-            List<TextNoteType> types = new FilteredElementCollector(doc).OfClass(typeof(TextNoteType))
-                .Cast<TextNoteType>().ToList();
-            TextNoteType type = types.FirstOrDefault(t => t.Name == name);
-            if (type != null)
-                return type;
-            if (types.Count == 0)
-                throw new InvalidOperationException("文档中没有文字类型可复制。");
-            type = (TextNoteType)types[0].Duplicate(name);
-            Hi_TPara.SetParaValue(type, BuiltInParameter.TEXT_SIZE, Hi_TGeo.British(mm));
+            bool created;
+            TextNoteType type = Hi_TDwBase.FindOrDuplicateType<TextNoteType>(doc, name, out created);
+            if (created)
+                Hi_TPara.SetParaValue(type, BuiltInParameter.TEXT_SIZE, Hi_TGeo.British(mm));
             return type;
         }
 
