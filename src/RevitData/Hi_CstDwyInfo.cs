@@ -13,9 +13,7 @@ namespace RevitData
     // 格式见 README；打开 → 载入 → 绘制 → 关闭
     public class Hi_CstDwyInfo
     {
-        static string m_OpenPath = null;        // 已打开的文件
-        static string[] m_OpenLines = null;     // 其各行
-        static Hi_CstDwyInfo m_Open = null;     // 其数据，供颜色查询
+        static Hi_CstDwyInfo m_Open = null;     // 已打开文件的数据
 
         string m_Path;                          // 解析中的文件，用于报错
         int m_LineNo;                           // 解析中的行号，用于报错
@@ -50,23 +48,18 @@ namespace RevitData
             if (!File.Exists(path))
                 throw new FileNotFoundException("Drawing data file not found: " + path, path);
 
-            string[] lines = File.ReadAllLines(path, Encoding.UTF8);
-            Hi_CstDwyInfo data = new Hi_CstDwyInfo(path, lines);
-
             // 解析成功后才替换当前数据
-            m_OpenPath = path;
-            m_OpenLines = lines;
-            m_Open = data;
+            m_Open = new Hi_CstDwyInfo(path, File.ReadAllLines(path, Encoding.UTF8));
         }
 
         /// <summary>
-        /// 把已打开的数据读入一个新对象
+        /// 已打开文件的数据
         /// </summary>
         public static Hi_CstDwyInfo LoadCstDwyInfo()
         {
-            if (m_OpenLines == null)
+            if (m_Open == null)
                 throw new InvalidOperationException("No drawing data file is open; call OpenCstDwy first.");
-            return new Hi_CstDwyInfo(m_OpenPath, m_OpenLines);
+            return m_Open;
         }
 
         /// <summary>
@@ -74,8 +67,6 @@ namespace RevitData
         /// </summary>
         public static void CloseCstDwy()
         {
-            m_OpenPath = null;
-            m_OpenLines = null;
             m_Open = null;
         }
 
