@@ -63,7 +63,7 @@ namespace RevitElment
             }
             m_areaLoad = AreaLoad.Create(Doc, cvArray, normalvec, loadtype.AreaLoadType());
             if (m_areaLoad == null) return;
-            Hi_TPara.SetParaValue(m_areaLoad, BuiltInParameter.LOAD_AREA_FORCE_FZ1, Math.Abs(value) * 304.8 * -1);  //默认负向荷载
+            Hi_TPara.SetParaValue(m_areaLoad, BuiltInParameter.LOAD_AREA_FORCE_FZ1, value * 304.8 * -1);  //默认负向荷载
             Hi_TPara.SetParaValue(m_areaLoad, BuiltInParameter.LOAD_CASE_ID, loadtype.ReturnLoadCase(enType).Id);
         }
         private void OnLoad(Mi_Curve curve, Hi_RcLoadType loadtype, ENUM_RCLOADTYPE enType)
@@ -212,15 +212,15 @@ namespace RevitElment
             {
                 if (nDir == 0)
                 {
-                    Hi_TPara.SetParaValue(m_pointLoad, BuiltInParameter.LOAD_MOMENT_MX, value / 304.8 * -1000000);
+                    Hi_TPara.SetParaValue(m_pointLoad, BuiltInParameter.LOAD_MOMENT_MX, value / 304.8 / 304.8 * -1000000000);
                 }
                 if (nDir == 1)
                 {
-                    Hi_TPara.SetParaValue(m_pointLoad, BuiltInParameter.LOAD_MOMENT_MY, value / 304.8 * -1000000);
+                    Hi_TPara.SetParaValue(m_pointLoad, BuiltInParameter.LOAD_MOMENT_MY, value / 304.8 / 304.8 * -1000000000);
                 }
                 if (nDir == 2)
                 {
-                    Hi_TPara.SetParaValue(m_pointLoad, BuiltInParameter.LOAD_MOMENT_MZ, value / 304.8 * -1000000);
+                    Hi_TPara.SetParaValue(m_pointLoad, BuiltInParameter.LOAD_MOMENT_MZ, value / 304.8 / 304.8 * -1000000000);
                 }
             }
         }

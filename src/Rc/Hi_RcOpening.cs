@@ -185,6 +185,7 @@ namespace RevitElment
                 {
                     double british_value = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtOpening, BuiltInParameter.WALL_BASE_OFFSET,british_value);
+                    IntiData();
                 }
             }
         }
@@ -199,7 +200,8 @@ namespace RevitElment
                 if (m_rvtOpening != null)
                 {
                     double british_value = Hi_TGeo.British(value);
-                    Hi_TPara.SetParaValue(m_rvtOpening, BuiltInParameter.WALL_TOP_OFFSET, british_value);                 
+                    Hi_TPara.SetParaValue(m_rvtOpening, BuiltInParameter.WALL_TOP_OFFSET, british_value);
+                    IntiData();
                 }
             }
         }
@@ -214,6 +216,7 @@ namespace RevitElment
                 if (m_rvtOpening != null)
                 {
                     Hi_TPara.SetParaValue(m_rvtOpening, BuiltInParameter.WALL_BASE_CONSTRAINT, value.rvtLevel.Id);
+                    IntiData();
                 }
             }
         }
@@ -228,6 +231,7 @@ namespace RevitElment
                 if (m_rvtOpening != null)
                 {
                     Hi_TPara.SetParaValue(m_rvtOpening, BuiltInParameter.WALL_HEIGHT_TYPE , value.rvtLevel.Id);
+                    IntiData();
                 }
             }
         }

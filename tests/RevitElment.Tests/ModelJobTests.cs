@@ -162,6 +162,8 @@ namespace RevitElment.Tests
             Assert.Equal(Math.PI / 2, back.Rotate, 9);
             Assert.Equal("标高 1", back.TopLevel.Name);
             AssertPt(1000, 2000, 0, back.Point);
+            col.Rotate = Math.PI / 4;
+            Assert.Equal(Math.PI / 4, new Hi_RcColumn(cmd, fi).Rotate, 9);
 
             // 斜柱：沿线放置，转角写横截面旋转
             Hi_RcColumn slant = new Hi_RcColumn(cmd, s400, new Mi_Line(P(0, 0, 0), P(1000, 0, 3000)), Lev(cmd, doc, "标高 1"));
@@ -205,6 +207,21 @@ namespace RevitElment.Tests
             // 定位线加 Z 偏移、向左移 Y 偏移
             AssertPt(0, 100, 2950, back.ActrualCurve.EndPoint1);
             AssertPt(6000, 100, 3050, back.ActrualCurve.EndPoint2);
+            Assert.Equal(-100, beam.ElevEnd0);
+            AssertPt(0, 100, 2950, beam.ActrualCurve.EndPoint1);
+
+            // Z 对正底(3)：顶面高出定位线一个梁高
+            beam.ZAlign = 3;
+            Assert.Equal(500, beam.ActualCurve(300, 600).EndPoint1.Z, 6);
+            // 两端独立对正：各用本端的 Y 偏移(mm)
+            fb.get_Parameter(BuiltInParameter.YZ_JUSTIFICATION).Set(1);
+            fb.get_Parameter(BuiltInParameter.START_Y_OFFSET_VALUE).Set(100 / Ft);
+            fb.get_Parameter(BuiltInParameter.END_Y_OFFSET_VALUE).Set(-50 / Ft);
+            back = new Hi_RcFraming(cmd, fb);
+            Assert.Equal("100 -50", back.StartEccY() + " " + back.EndEccY());
+            Mi_Curve ac = back.ActualCurve(300, 600);
+            Assert.Equal(100, ac.EndPoint1.Y, 6);
+            Assert.Equal(-50, ac.EndPoint2.Y, 6);
         }
 
         [Fact]
@@ -226,6 +243,8 @@ namespace RevitElment.Tests
             Assert.Equal(100, back.EccZ, 6);
             Assert.Equal(0, back.Structural);
             Assert.Equal(0.5, back.DirectionAngle, 9);
+            Assert.Equal(100, fl.EccZ, 6);
+            Assert.Equal(0, fl.Structural);
             List<Mi_Area> bp = back.BoundaryPlan();
             Assert.Equal(2, bp.Count);
             Assert.Equal(24e6, bp[0].Square(), 0);
@@ -242,6 +261,7 @@ namespace RevitElment.Tests
                 new Mi_Line(P(0, 5000), P(6000, 5000)), 0.1, Lev(cmd, doc, "标高 1"));
             Hi_RcFloor sb = new Hi_RcFloor(cmd, (Floor)doc.GetElement(slope.Instance.Id));
             Assert.True(sb.IsInclined);
+            Assert.Equal(0.1, sb.Slope, 9);
             Assert.Equal("基础底板 - 500mm", sb.Type.floorType.Name);
 
             // 形状编辑：北边两角抬高 300

@@ -46,6 +46,13 @@ namespace RevitElment.Tests
             ElementId dead = types.ReturnLoadCase(RC.EN_DEADLOAD).Id;
             Assert.Equal(new[] { types.ReturnLoadCase(RC.EN_LIVELOAD).Id, dead, dead },
                 new Element[] { area, line, point }.Select(e => e.get_Parameter(BIP.LOAD_CASE_ID).AsElementId()).ToArray());
+
+            // 负值为向上的面荷载；集中弯矩 kN·m
+            Assert.Equal(1.5 * Ft, new Hi_RcLoad(cmd, new Mi_PolyCurve(Rect(0, 0, 1000, 1000, 3000)), types, RC.EN_LIVELOAD, -1.5)
+                .ReturnAreaLoad().get_Parameter(BIP.LOAD_AREA_FORCE_FZ1).AsDouble(), 6);
+            Hi_RcLoad moment = new Hi_RcLoad(cmd, P(0, 0, 3000), types, RC.EN_DEADLOAD);
+            moment.SetPointLoadValue(1, 0, 2.0);
+            Assert.Equal(-2000 / (0.3048 * 0.3048), moment.ReturnPointLoad().get_Parameter(BIP.LOAD_MOMENT_MX).AsDouble(), 6);
         }
 
         [Fact]

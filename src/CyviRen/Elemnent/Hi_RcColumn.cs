@@ -141,6 +141,7 @@ namespace RevitElment
                 if(m_rvtColumn != null)
                 {
                     m_rvtColumn.Symbol = value.Symbol;
+                    this.IntiData();
                 }
             }
         }
@@ -155,6 +156,7 @@ namespace RevitElment
                 if(m_rvtColumn!=null)
                 {
                     Hi_TPara.SetParaValue(m_rvtColumn, BuiltInParameter.FAMILY_BASE_LEVEL_PARAM, value.rvtLevel.Id);
+                    this.IntiData();
                 }
             }
         }
@@ -166,7 +168,7 @@ namespace RevitElment
                 if(m_rvtColumn != null)
                 {
                     Hi_TPara.SetParaValue(m_rvtColumn, BuiltInParameter.FAMILY_TOP_LEVEL_PARAM, value.rvtLevel.Id);
-
+                    this.IntiData();
                 }
             }
         }
@@ -182,6 +184,7 @@ namespace RevitElment
                 {
                     double valueOffset = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtColumn, BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM, valueOffset);
+                    this.IntiData();
                 }
             }
         }
@@ -197,7 +200,7 @@ namespace RevitElment
                 {
                     double valueOffset = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtColumn, BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM, valueOffset);
-
+                    this.IntiData();
                 }
             }
         }
@@ -212,6 +215,7 @@ namespace RevitElment
                 if(m_rvtColumn!=null)
                 {
                     Hi_TPara.SetParaValue(m_rvtColumn, BuiltInParameter.SLANTED_COLUMN_TYPE_PARAM, value);
+                    this.IntiData();
                 }
             }
         }
@@ -239,6 +243,7 @@ namespace RevitElment
                         double angle = value - this.Rotate;
                         ElementTransformUtils.RotateElement(Doc, m_rvtColumn.Id, ln, angle);
                     }
+                    this.IntiData();
                 }
             }
         }
@@ -253,6 +258,7 @@ namespace RevitElment
                 LocationCurve lc = m_rvtColumn.Location as LocationCurve;
                 if (lc == null) return;
                 lc.Curve = Hi_TGeo.TransCv(value.Copy());
+                this.IntiData();
             }
         }
         /// <summary>
@@ -266,6 +272,7 @@ namespace RevitElment
                 LocationPoint lp = m_rvtColumn.Location as LocationPoint;
                 if (lp == null) return;
                 lp.Point = Hi_TGeo.TransPt(value.Copy());
+                this.IntiData();
             }
         }
 

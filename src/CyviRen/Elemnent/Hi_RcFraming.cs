@@ -125,6 +125,7 @@ namespace RevitElment
                 if (m_rvtBeam != null)
                 {
                     m_rvtBeam.Symbol = value.Symbol;
+                    this.IntiData();
                 }
             }
         }
@@ -132,7 +133,7 @@ namespace RevitElment
         {
             get 
             {
-                if(m_rvtBeam.StructuralType == StructuralType.Brace)
+                if(m_rvtBeam != null && m_rvtBeam.StructuralType == StructuralType.Brace)
                 {
                     return true;
                 }
@@ -152,6 +153,7 @@ namespace RevitElment
                     double valueTemp = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION, valueTemp);
+                    this.IntiData();
                 }
             }
         }
@@ -168,6 +170,7 @@ namespace RevitElment
                     double valueTemp = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION, valueTemp);
+                    this.IntiData();
                 }
             }
         }
@@ -304,6 +307,7 @@ namespace RevitElment
                     double valueTemp = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.Y_OFFSET_VALUE, valueTemp);
+                    this.IntiData();
                 }
             }
         }
@@ -345,6 +349,7 @@ namespace RevitElment
                     int valueTemp = value;
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.Y_JUSTIFICATION, valueTemp);
+                    this.IntiData();
                 }
             }
         }
@@ -361,6 +366,7 @@ namespace RevitElment
                     double valueTemp = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.Z_OFFSET_VALUE, valueTemp);
+                    this.IntiData();
                 }
             }
         }
@@ -376,6 +382,7 @@ namespace RevitElment
                 {
                     Hi_TPara.SetParaValue(
                         m_rvtBeam, BuiltInParameter.INSTANCE_REFERENCE_LEVEL_PARAM, value.rvtLevel.Id);
+                    this.IntiData();
                 }
             }
         }
@@ -391,7 +398,9 @@ namespace RevitElment
                 if (rvtLocation == null) return;
                 LocationCurve locationCurve =
                     rvtLocation as LocationCurve;
+                if (locationCurve == null) return;
                 locationCurve.Curve = Hi_TGeo.TransCv(value);
+                this.IntiData();
             }
         }
         public Mi_Curve ActrualCurve
@@ -561,7 +570,7 @@ namespace RevitElment
             int value = 0;
             if (m_rvtBeam != null)
             {
-                value = Hi_TPara.GetParaValue<int>(m_rvtBeam, "起点 Y 轴偏移值");
+                value = (int)Math.Round(Hi_TPara.GetParaValue<double>(m_rvtBeam, "起点 Y 轴偏移值") * 304.8);
             }
             return value;
         }
@@ -574,7 +583,7 @@ namespace RevitElment
             int value = 0;
             if (m_rvtBeam != null)
             {
-                value = Hi_TPara.GetParaValue<int>(m_rvtBeam, "终点 Y 轴偏移值");
+                value = (int)Math.Round(Hi_TPara.GetParaValue<double>(m_rvtBeam, "终点 Y 轴偏移值") * 304.8);
             }
             return value;
         }
@@ -607,7 +616,7 @@ namespace RevitElment
             int value = 0;
             if (m_rvtBeam != null)
             {
-                value = Hi_TPara.GetParaValue<int>(m_rvtBeam, "起点 Z 轴偏移值");
+                value = (int)Math.Round(Hi_TPara.GetParaValue<double>(m_rvtBeam, "起点 Z 轴偏移值") * 304.8);
             }
             return value;
         }
@@ -620,7 +629,7 @@ namespace RevitElment
             int value = 0;
             if (m_rvtBeam != null)
             {
-                value = Hi_TPara.GetParaValue<int>(m_rvtBeam, "终点 Z 轴偏移值");
+                value = (int)Math.Round(Hi_TPara.GetParaValue<double>(m_rvtBeam, "终点 Z 轴偏移值") * 304.8);
             }
             return value;
         }
@@ -651,7 +660,7 @@ namespace RevitElment
                 }
                 if (z == 1)
                     z0 += beamH * 0.5;
-                else if (z == 2)
+                else if (z == 3)
                     z0 += beamH;
                 //终点
                 if (y == 0)
@@ -663,7 +672,7 @@ namespace RevitElment
                 }
                 if (z == 1)
                     z1 += beamH * 0.5;
-                else if (z == 2)
+                else if (z == 3)
                     z1 += beamH;
                 //修饰
                 v0 += this.EccY;
@@ -684,19 +693,19 @@ namespace RevitElment
                 else if (yEnd == 3)
                     v1 += beamB * 0.5;
                 //修饰
-                v0 += this.EccY;
-                v1 += this.EccY;
+                v0 += this.StartEccY();
+                v1 += this.EndEccY();
                 //z0
                 int zStart = this.StartZAlign();
                 if (zStart == 1)
                     z0 += beamH * 0.5;
-                else if (zStart == 2)
+                else if (zStart == 3)
                     z0 += beamH;
                 //z1
                 int zEnd = this.EndZAlign();
                 if (zEnd == 1)
                     z1 += beamH * 0.5;
-                else if (zEnd == 2)
+                else if (zEnd == 3)
                     z1 += beamH;
             }
             z0 += this.ElevEnd0;

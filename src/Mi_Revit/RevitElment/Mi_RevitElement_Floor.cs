@@ -316,7 +316,10 @@ namespace RevitElment
             set
             {
                 if (m_rvtFloor != null)
+                {
                     Hi_TPara.SetParaValue(m_rvtFloor, BuiltInParameter.LEVEL_PARAM, value.rvtLevel.Id);
+                    IntiData();
+                }
             }
         }
 
@@ -357,6 +360,7 @@ namespace RevitElment
                 {
                     double feet = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtFloor, BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, feet);
+                    IntiData();
                 }
             }
         }
@@ -373,7 +377,10 @@ namespace RevitElment
             set
             {
                 if (m_rvtFloor != null)
+                {
                     m_rvtFloor.FloorType = value.floorType;
+                    IntiData();
+                }
             }
         }
 
@@ -389,7 +396,10 @@ namespace RevitElment
             set
             {
                 if (m_rvtFloor != null)
+                {
                     Hi_TPara.SetParaValue(m_rvtFloor, BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL, value);
+                    IntiData();
+                }
             }
         }
 
@@ -434,11 +444,12 @@ namespace RevitElment
                     {
                         if (face.Area > maxArea)
                         {
-                            maxFace = face as PlanarFace;
-                            if (maxFace == null || maxFace.FaceNormal.Z < 0)
+                            PlanarFace pf = face as PlanarFace;
+                            if (pf == null || pf.FaceNormal.Z < 0)
                             {
                                 continue;
                             }
+                            maxFace = pf;
                             maxArea = face.Area;
                         }
                     }
@@ -533,8 +544,6 @@ namespace RevitElment
                 if (m_rvtFloor != null)
                 {
                     slope = Hi_TPara.GetParaValue<double>(m_rvtFloor,"坡度");
-
-                    slope *= 304.8;
                 }
                 return slope;
             }
@@ -542,8 +551,7 @@ namespace RevitElment
             {
                 if (m_rvtFloor != null)
                 {
-                    double feet = Hi_TGeo.British(value);
-                    Hi_TPara.SetParaValue(m_rvtFloor, BuiltInParameter.ROOF_SLOPE, feet);
+                    Hi_TPara.SetParaValue(m_rvtFloor, BuiltInParameter.ROOF_SLOPE, value);
                 }
             }
         }

@@ -295,7 +295,7 @@ namespace RevitElment
         public double GetFirstStairRunWidth()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(0);
+            ElementId runId = runIds.ElementAtOrDefault(0);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -308,7 +308,7 @@ namespace RevitElment
         public double GetSecondStairRunWidth()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(1);
+            ElementId runId = runIds.ElementAtOrDefault(1);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -321,7 +321,7 @@ namespace RevitElment
         public double GetThirdStairRunWidth()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(2);
+            ElementId runId = runIds.ElementAtOrDefault(2);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -334,7 +334,7 @@ namespace RevitElment
         public double GetFourthStairRunWidth()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(3);
+            ElementId runId = runIds.ElementAtOrDefault(3);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -347,7 +347,7 @@ namespace RevitElment
         public int GetFirstStairRunTreadsNumber()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(0);
+            ElementId runId = runIds.ElementAtOrDefault(0);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -360,7 +360,7 @@ namespace RevitElment
         public int GetSecondStairRunTreadsNumber()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(1);
+            ElementId runId = runIds.ElementAtOrDefault(1);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -373,7 +373,7 @@ namespace RevitElment
         public int GetThirdStairRunTreadsNumber()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(2);
+            ElementId runId = runIds.ElementAtOrDefault(2);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -386,7 +386,7 @@ namespace RevitElment
         public int GetFourthStairRunTreadsNumber()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(3);
+            ElementId runId = runIds.ElementAtOrDefault(3);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -399,7 +399,7 @@ namespace RevitElment
         public double GetFirstStairRunHeight()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(0);
+            ElementId runId = runIds.ElementAtOrDefault(0);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -412,7 +412,7 @@ namespace RevitElment
         public double GetSecondStairRunHeight()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(1);
+            ElementId runId = runIds.ElementAtOrDefault(1);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -425,7 +425,7 @@ namespace RevitElment
         public double GetThirdStairRunHeight()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(2);
+            ElementId runId = runIds.ElementAtOrDefault(2);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -438,7 +438,7 @@ namespace RevitElment
         public double GetFourthStairRunHeight()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(3);
+            ElementId runId = runIds.ElementAtOrDefault(3);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -451,7 +451,7 @@ namespace RevitElment
         public Autodesk.Revit.DB.CurveLoop GetFirstRunPath()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(0);
+            ElementId runId = runIds.ElementAtOrDefault(0);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -464,7 +464,7 @@ namespace RevitElment
         public Autodesk.Revit.DB.CurveLoop GetSecondRunPath()
         {
             ICollection<ElementId> runIds = m_rvtStairs.GetStairsRuns();
-            ElementId runId = runIds.ElementAt(1);
+            ElementId runId = runIds.ElementAtOrDefault(1);
             if (runId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsRun stairRun = m_rvtStairs.Document.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
@@ -482,7 +482,7 @@ namespace RevitElment
         public double GetFirstLandingWidth()
         {
             ICollection<ElementId> landingIds = m_rvtStairs.GetStairsLandings();
-            ElementId landingId = landingIds.ElementAt(0);
+            ElementId landingId = landingIds.ElementAtOrDefault(0);
             if (landingId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsLanding stairLanding = m_rvtStairs.Document.GetElement(landingId) as Autodesk.Revit.DB.Architecture.StairsLanding;
@@ -509,7 +509,7 @@ namespace RevitElment
         public double GetSecondLandingWidth()
         {
             ICollection<ElementId> landingIds = m_rvtStairs.GetStairsLandings();
-            ElementId landingId = landingIds.ElementAt(1);
+            ElementId landingId = landingIds.ElementAtOrDefault(1);
             if (landingId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsLanding stairLanding = m_rvtStairs.Document.GetElement(landingId) as Autodesk.Revit.DB.Architecture.StairsLanding;
@@ -536,7 +536,7 @@ namespace RevitElment
         public double GetThirdLandingWidth()
         {
             ICollection<ElementId> landingIds = m_rvtStairs.GetStairsLandings();
-            ElementId landingId = landingIds.ElementAt(2);
+            ElementId landingId = landingIds.ElementAtOrDefault(2);
             if (landingId != null)
             {
                 Autodesk.Revit.DB.Architecture.StairsLanding stairLanding = m_rvtStairs.Document.GetElement(landingId) as Autodesk.Revit.DB.Architecture.StairsLanding;
