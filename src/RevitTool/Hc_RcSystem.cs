@@ -505,7 +505,7 @@ namespace RevitElment
                 {
                     if (!(hop.Instance.Host as Floor).FloorType.IsFoundationSlab)
                     {
-                        if ((hop.Instance.BoundaryCurves[0] as Line) != null)
+                        if ((hop.Instance.BoundaryCurves[0] as Line) != null && (hop.Instance.BoundaryCurves[1] as Line) != null)
                         {
                             int w = 0;
                             int h = 0;
@@ -715,7 +715,7 @@ namespace RevitElment
                     ParameterSet paras = stoc.Parameters;
                     foreach (Parameter para in paras)
                     {
-                        if (para.Definition.Name == "类型")
+                        if (para.Definition.Name == LabelUtils.GetLabelFor(BuiltInParameter.ELEM_TYPE_PARAM))
                         {
                             st = para.AsValueString();
                             break;

@@ -87,13 +87,14 @@ namespace RevitTool
             return (T)types[0].Duplicate(name);
         }
 
-        // 活动视图中 p1-p2 (mm) 的线性尺寸标注，显示 text
+        // 活动视图中 p1-p2 (mm) 的线性尺寸标注，显示 text；参照取自沿标注线画的详图线的两端
         public static Dimension CreateDimension(Document doc, Mi_XYZ p1, Mi_XYZ p2, string text, DimensionType type)
         {
             Line line = Line.CreateBound(Hi_TGeo.TransPt(p1), Hi_TGeo.TransPt(p2));
+            Curve refCurve = doc.Create.NewDetailCurve(doc.ActiveView, line).GeometryCurve;
             ReferenceArray refs = new ReferenceArray();
-            refs.Append(line.GetEndPointReference(0));
-            refs.Append(line.GetEndPointReference(1));
+            refs.Append(refCurve.GetEndPointReference(0));
+            refs.Append(refCurve.GetEndPointReference(1));
             Dimension dim = doc.Create.NewDimension(doc.ActiveView, line, refs, type);
             dim.ValueOverride = text;
             return dim;

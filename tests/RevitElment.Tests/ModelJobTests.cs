@@ -56,7 +56,7 @@ namespace RevitElment.Tests
             Assert.Equal(0, level.get_Parameter(BuiltInParameter.LEVEL_IS_STRUCTURAL).AsInteger());
             lev.IsStructural = 0;
             Assert.Equal(0, level.get_Parameter(BuiltInParameter.LEVEL_IS_BUILDING_STORY).AsInteger());
-            Assert.Equal(1, new Hi_RcLevel(cmd, level).IsStructural);
+            Assert.Equal(0, new Hi_RcLevel(cmd, level).IsStructural);
         }
 
         [Fact]
@@ -81,10 +81,10 @@ namespace RevitElment.Tests
             AssertPt(5000, 0, 0, back.EndPoint1);
             AssertPt(0, 5000, 0, back.EndPoint2);
 
-            new Hi_RcAxis(cmd, a).SetBubble(1, 1);
+            new Hi_RcAxis(cmd, a).SetBubble(1, 0);
             Element type = doc.GetElement(a.GetTypeId());
             Assert.Equal(1, type.get_Parameter(BuiltInParameter.GRID_BUBBLE_END_0).AsInteger());
-            Assert.Equal(1, type.get_Parameter(BuiltInParameter.GRID_BUBBLE_END_1).AsInteger());
+            Assert.Equal(0, type.get_Parameter(BuiltInParameter.GRID_BUBBLE_END_1).AsInteger());
         }
 
         [Fact]
@@ -101,6 +101,11 @@ namespace RevitElment.Tests
             // 以样板复制
             new Hi_RcWallType(cmd, new Hi_RcWallType(cmd, Named<WallType>(doc, "常规 - 300mm")), "墙 320", 320);
             Assert.Equal(320, new Hi_RcWallType(cmd, Named<WallType>(doc, "墙 320")).Width);
+            // 不给名称：按厚度命名
+            Hi_RcWallType unnamed = new Hi_RcWallType(cmd, 280);
+            Assert.Equal("常规 - 280mm|280", unnamed.Name + "|" + unnamed.Width);
+            // 样板首层为面层：改的是结构层
+            Assert.Equal(280, new Hi_RcWallType(cmd, new Hi_RcWallType(cmd, Named<WallType>(doc, "外墙 - 饰面 240mm")), "饰面 280", 280).Thick);
 
             // 三层的墙：Thick 只改结构层
             WallType finish = Named<WallType>(doc, "外墙 - 饰面 240mm");
@@ -286,6 +291,8 @@ namespace RevitElment.Tests
                 new Mi_PolyCurve(Rect(0, 0, 6000, 4000)), new Hi_RcLevel(cmd, l1));
             Hi_RcOpening fo = new Hi_RcOpening(cmd, fl, new Mi_PolyCurve(Rect(1000, 1000, 2000, 1500)));
             new Hi_RcOpening(cmd, fl, new Mi_PolyCurve(Rect(3000, 2000, 4000, 2500)));
+            new Hi_RcOpening(cmd, fl, new Mi_PolyCurve(new List<Mi_Curve> { new Mi_Line(P(4500, 3000), P(5500, 3000)),
+                new Mi_Arc(P(5500, 3000), P(4500, 3000), P(5000, 3000)) }));
 
             Assert.Equal(2, All<Opening>(doc).Count(o => o.Host.Id == wall.Id));
             Hi_RcOpening w = new Hi_RcOpening(cmd, (Opening)doc.GetElement(op.Instance.Id));

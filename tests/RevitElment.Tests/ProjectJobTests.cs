@@ -47,12 +47,14 @@ namespace RevitElment.Tests
             Assert.Equal(new[] { types.ReturnLoadCase(RC.EN_LIVELOAD).Id, dead, dead },
                 new Element[] { area, line, point }.Select(e => e.get_Parameter(BIP.LOAD_CASE_ID).AsElementId()).ToArray());
 
-            // 负值为向上的面荷载；集中弯矩 kN·m
+            // 负值为向上的面荷载；集中弯矩 kN·m；再建一次沿用已有的荷载性质
             Assert.Equal(1.5 * Ft, new Hi_RcLoad(cmd, new Mi_PolyCurve(Rect(0, 0, 1000, 1000, 3000)), types, RC.EN_LIVELOAD, -1.5)
                 .ReturnAreaLoad().get_Parameter(BIP.LOAD_AREA_FORCE_FZ1).AsDouble(), 6);
             Hi_RcLoad moment = new Hi_RcLoad(cmd, P(0, 0, 3000), types, RC.EN_DEADLOAD);
             moment.SetPointLoadValue(1, 0, 2.0);
             Assert.Equal(-2000 / (0.3048 * 0.3048), moment.ReturnPointLoad().get_Parameter(BIP.LOAD_MOMENT_MX).AsDouble(), 6);
+            Assert.Equal(types.RetrunLoadNature(RC.EN_LIVELOAD).Id, new Hi_RcLoadType(cmd).RetrunLoadNature(RC.EN_LIVELOAD).Id);
+            Assert.Equal("恒载|活载", Names(All<LoadNature>(doc)));
         }
 
         [Fact]
@@ -236,7 +238,8 @@ namespace RevitElment.Tests
             Assert.Equal(0.5, red.LookupParameter("夹角").AsDouble(), 9);
             Assert.Equal("NORRATRO_多行文字_黑色 NORRATRO_文字0.8mm KZ1 400", black.Symbol.FamilyName + " " + black.Symbol.Name + " "
                 + black.LookupParameter("第一行").AsString() + " " + black.LookupParameter("第二行").AsString());
-            Assert.Equal("DetailCurve:7|Dimension:1|FamilyInstance:3|FilledRegion:1", Kinds(new FilteredElementCollector(doc, plan.Id)
+            // 尺寸标注的参照取自一条详图线
+            Assert.Equal("DetailCurve:8|Dimension:1|FamilyInstance:3|FilledRegion:1", Kinds(new FilteredElementCollector(doc, plan.Id)
                 .Where(e => e is DetailCurve || e is Dimension || e is FamilyInstance || e is FilledRegion)));
 
             ViewPlan plan2 = ViewPlan.Create(doc, plan.GetTypeId(), Named<Level>(doc, "标高 2").Id);

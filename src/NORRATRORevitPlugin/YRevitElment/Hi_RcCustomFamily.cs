@@ -66,51 +66,59 @@ namespace RevitElment
 
             // 创建自定义立柱
             Transaction transaction = Hi_TSystem.TransStart(fmy_doc, "NORRATROTrans");
-            FamilyManager fmyMgr = fmy_doc.FamilyManager;
-            FamilyParameter pMaterial = fmyMgr.AddParameter("材质", BuiltInParameterGroup.PG_GEOMETRY, ParameterType.Material, false);
-            CurveArrArray arrOutLine = m_OutLine;
-            // 获得标高1
-            SketchPlane skPlane = GetSketchPlane(fmy_doc);
-            Extrusion extrusion = fmy_doc.FamilyCreate.NewExtrusion(true, arrOutLine, skPlane, 13.123359580052494);
-            fmy_doc.Regenerate();
-            // 草图高为4000mm处一面作为标注处理
-            Reference refer = null;
-            Options opt = new Options();
-            opt.ComputeReferences = true;
-            opt.DetailLevel = ViewDetailLevel.Fine;
-            GeometryElement geomEle = extrusion.get_Geometry(opt);
-            foreach (GeometryObject geomObj in geomEle)
+            try
             {
-                if (geomObj is Solid)
+                FamilyManager fmyMgr = fmy_doc.FamilyManager;
+                FamilyParameter pMaterial = fmyMgr.AddParameter("材质", BuiltInParameterGroup.PG_GEOMETRY, ParameterType.Material, false);
+                CurveArrArray arrOutLine = m_OutLine;
+                // 获得标高1
+                SketchPlane skPlane = GetSketchPlane(fmy_doc);
+                Extrusion extrusion = fmy_doc.FamilyCreate.NewExtrusion(true, arrOutLine, skPlane, 13.123359580052494);
+                fmy_doc.Regenerate();
+                // 草图高为4000mm处一面作为标注处理
+                Reference refer = null;
+                Options opt = new Options();
+                opt.ComputeReferences = true;
+                opt.DetailLevel = ViewDetailLevel.Fine;
+                GeometryElement geomEle = extrusion.get_Geometry(opt);
+                foreach (GeometryObject geomObj in geomEle)
                 {
-                    Solid solid = geomObj as Solid;
-                    foreach (Face f in solid.Faces)
+                    if (geomObj is Solid)
                     {
-                        // 获得顶面
-                        if (f.ComputeNormal(new UV()).IsAlmostEqualTo(new XYZ(0, 0, 1)))
+                        Solid solid = geomObj as Solid;
+                        foreach (Face f in solid.Faces)
                         {
-                            refer = f.Reference;
+                            // 获得顶面
+                            if (f.ComputeNormal(new UV()).IsAlmostEqualTo(new XYZ(0, 0, 1)))
+                            {
+                                refer = f.Reference;
+                            }
                         }
                     }
                 }
+                // 获得参照平面视图;前
+                View activeView = GetView(fmy_doc);
+                // 创建标注
+                // 得到标高2
+                Reference reference = GetTopLevel(fmy_doc);
+                Dimension dimen = fmy_doc.FamilyCreate.NewAlignment(activeView, reference, refer);
+                dimen.IsLocked = true;
+                fmy_doc.Regenerate();
+                //获得已创建好的族的参数
+                Parameter param = extrusion.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM);
+                // 关联挤出参数
+                fmyMgr.AssociateElementParameterToFamilyParameter(param, pMaterial);
+                // 提交事务
+                transaction.Commit();
+                // 载入族
+                m_Family = fmy_doc.LoadFamily(pro_doc);
             }
-            // 获得参照平面视图;前
-            View activeView = GetView(fmy_doc);
-            // 创建标注
-            // 得到标高2
-            Reference reference = GetTopLevel(fmy_doc);
-            Dimension dimen = fmy_doc.FamilyCreate.NewAlignment(activeView, reference, refer);
-            dimen.IsLocked = true;
-            fmy_doc.Regenerate();
-            //获得已创建好的族的参数
-            Parameter param = extrusion.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM);
-            // 关联挤出参数
-            fmyMgr.AssociateElementParameterToFamilyParameter(param, pMaterial);
-            // 提交事务
-            transaction.Commit();
-            // 载入族
-            m_Family = fmy_doc.LoadFamily(pro_doc);
-            fmy_doc.Close(false);
+            finally
+            {
+                // 出错时未提交的事务随 Dispose 回滚，族文档总要关闭
+                transaction.Dispose();
+                fmy_doc.Close(false);
+            }
         }
         /*
         CreateStructrueFraming;创建自定义结构框架
@@ -129,33 +137,41 @@ namespace RevitElment
 
             // 创建自定义结构框架
             Transaction transaction = Hi_TSystem.TransStart(fmy_doc, "NORRATROTrans");
-            // 删除样板中Id为999的图元
-            fmy_doc.Delete(new ElementId(999));
-            FamilyManager fmyMgr = fmy_doc.FamilyManager;
-            FamilyParameter pMaterial = fmyMgr.AddParameter("材质", BuiltInParameterGroup.PG_GEOMETRY, ParameterType.Material, false);
+            try
+            {
+                // 删除样板中Id为999的图元
+                fmy_doc.Delete(new ElementId(999));
+                FamilyManager fmyMgr = fmy_doc.FamilyManager;
+                FamilyParameter pMaterial = fmyMgr.AddParameter("材质", BuiltInParameterGroup.PG_GEOMETRY, ParameterType.Material, false);
 
-            CurveArrArray arrOutLine = m_OutLine;
-            // 放样剖面创建
-            // 获得草图平面
-            SketchPlane skPlane = CreateSketchPlane(fmy_doc, XYZ.BasisZ, XYZ.Zero);
-            SweepProfile sweepProfile = app.Create.NewCurveLoopsProfile(arrOutLine);
-            // 轨迹曲线创建
-            XYZ px = new XYZ(4.101049868766375, 0, 0);
-            XYZ qx = new XYZ(-4.101049868766375, 0, 0);
-            Curve c = Line.CreateBound(px, qx);
-            CurveArray arr = new CurveArray();
-            arr.Append(c);
-            Sweep sweep = fmy_doc.FamilyCreate.NewSweep(true, arr, skPlane, sweepProfile, 0, ProfilePlaneLocation.Middle);
-            fmy_doc.Regenerate();
-            //获得已创建好放样的参数
-            Parameter param = sweep.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM);
-            // 关联放样参数
-            fmyMgr.AssociateElementParameterToFamilyParameter(param, pMaterial);
-            // 提交事务
-            transaction.Commit();
-            // 载入族
-            m_Family = fmy_doc.LoadFamily(pro_doc);
-            fmy_doc.Close(false);
+                CurveArrArray arrOutLine = m_OutLine;
+                // 放样剖面创建
+                // 获得草图平面
+                SketchPlane skPlane = CreateSketchPlane(fmy_doc, XYZ.BasisZ, XYZ.Zero);
+                SweepProfile sweepProfile = app.Create.NewCurveLoopsProfile(arrOutLine);
+                // 轨迹曲线创建
+                XYZ px = new XYZ(4.101049868766375, 0, 0);
+                XYZ qx = new XYZ(-4.101049868766375, 0, 0);
+                Curve c = Line.CreateBound(px, qx);
+                CurveArray arr = new CurveArray();
+                arr.Append(c);
+                Sweep sweep = fmy_doc.FamilyCreate.NewSweep(true, arr, skPlane, sweepProfile, 0, ProfilePlaneLocation.Middle);
+                fmy_doc.Regenerate();
+                //获得已创建好放样的参数
+                Parameter param = sweep.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM);
+                // 关联放样参数
+                fmyMgr.AssociateElementParameterToFamilyParameter(param, pMaterial);
+                // 提交事务
+                transaction.Commit();
+                // 载入族
+                m_Family = fmy_doc.LoadFamily(pro_doc);
+            }
+            finally
+            {
+                // 出错时未提交的事务随 Dispose 回滚，族文档总要关闭
+                transaction.Dispose();
+                fmy_doc.Close(false);
+            }
         }
         /*
         ReturnRcFamily;返回Hi_RcFamily类，以便可进行类型转换

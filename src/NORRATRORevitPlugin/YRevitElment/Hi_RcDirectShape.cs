@@ -80,7 +80,7 @@ namespace RevitElment
                 // 首先要得到图元类型为图元类型
                 FilteredElementCollector selGsCollector = new FilteredElementCollector(Doc).OfClass(typeof(GraphicsStyle));
                 GraphicsStyle gs = selGsCollector.Cast<GraphicsStyle>().FirstOrDefault(gs1 => gs1.Name.Equals(m_GraphicsStyle));
-                ElementId gsId = null;
+                ElementId gsId = ElementId.InvalidElementId;
                 if (gs != null)
                 {
                     gsId = gs.Id;
@@ -108,9 +108,9 @@ namespace RevitElment
                 TessellatedShapeBuilderResult result = null;
                 try
                 {
+                    builder.GraphicsStyleId = gsId;
                     builder.Build();
                     result = builder.GetBuildResult();
-                    builder.GraphicsStyleId = gsId;
                 }
                 catch
                 {
@@ -144,7 +144,7 @@ namespace RevitElment
                 // 首先要得到图元类型为图元类型
                 FilteredElementCollector selGsCollector = new FilteredElementCollector(Doc).OfClass(typeof(GraphicsStyle));
                 GraphicsStyle gs = selGsCollector.Cast<GraphicsStyle>().FirstOrDefault(gs1 => gs1.Name.Equals(m_GraphicsStyle));
-                ElementId gsId = null;
+                ElementId gsId = ElementId.InvalidElementId;
                 if (gs != null)
                 {
                     gsId = gs.Id;
@@ -185,9 +185,9 @@ namespace RevitElment
                 TessellatedShapeBuilderResult result = null;
                 try
                 {
+                    builder.GraphicsStyleId = gsId;
                     builder.Build();
                     result = builder.GetBuildResult();
-                    builder.GraphicsStyleId = gsId;
                 }
                 catch
                 {

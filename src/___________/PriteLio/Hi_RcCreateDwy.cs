@@ -57,7 +57,7 @@ namespace RevitElment
         /// </summary>
         public void IsProgressBarShow(bool bShow)
         {
-            dlgPb = new Hi_TDlgProgressBar();
+            dlgPb = bShow ? new Hi_TDlgProgressBar() : null;
         }
 
         /// <summary>
@@ -97,22 +97,28 @@ namespace RevitElment
             }
                 
             Transaction tr = Hi_TSystem.TransStart(m_Doc, "NORRATROTrans");
-
-            DrawLineInfo();
-            DrawPolyLineInfo();
-            DrawTextNew();
-            DrawFilledRegionInfo();
-            DrawDimensionInfo();
-            
-            Hi_TSystem.TransEnd(tr);
-
-            if (dlgPb != null)
+            try
             {
-                dlgPb.Close();
-                dlgPb.Dispose();
-            }
+                DrawLineInfo();
+                DrawPolyLineInfo();
+                DrawTextNew();
+                DrawFilledRegionInfo();
+                DrawDimensionInfo();
 
-            CloseDwyInfo();
+                Hi_TSystem.TransEnd(tr);
+            }
+            finally
+            {
+                // 出错时未提交的事务随 Dispose 回滚
+                tr.Dispose();
+                if (dlgPb != null)
+                {
+                    dlgPb.Close();
+                    dlgPb.Dispose();
+                }
+
+                CloseDwyInfo();
+            }
         }
 
         /// <summary>

@@ -267,13 +267,11 @@ namespace Autodesk.Revit.DB
                 throw new ArgumentException("The curve is not in the plane of the view.", "geometryCurve");
         }
 
-        // 标注的参照须指向图元，或(尺寸标注)指向曲线的端点
-        internal static void CheckReference(Reference reference, string name, bool allowCurveEnd)
+        // 标注的参照不可为空(不属于任何图元的几何没有参照)
+        internal static void CheckReference(Reference reference, string name)
         {
             if (reference == null)
                 throw new ArgumentNullException(name);
-            if (reference.Element == null && !(allowCurveEnd && reference.GetEndPoint() != null))
-                throw new ArgumentException("The reference does not refer to an element.", name);
         }
     }
 
@@ -375,7 +373,7 @@ namespace Autodesk.Revit.Creation
                 throw new ArgumentException("A dimension needs at least two references.", "references");
             Dimension dim = new Dimension();
             foreach (Reference r in references)
-                DetailRules.CheckReference(r, "references", true);
+                DetailRules.CheckReference(r, "references");
             if (dimensionType != null)
                 dim.m_TypeId = dimensionType.Id;
             dim.m_OwnerViewId = view.Id;

@@ -511,8 +511,8 @@ namespace Autodesk.Revit.Creation
         {
             if (view == null)
                 throw new ArgumentNullException("view");
-            DetailRules.CheckReference(reference1, "reference1", false);
-            DetailRules.CheckReference(reference2, "reference2", false);
+            DetailRules.CheckReference(reference1, "reference1");
+            DetailRules.CheckReference(reference2, "reference2");
             Dimension dim = new Dimension();
             dim.m_OwnerViewId = view.Id;
             dim.Category = m_Doc.Settings.Categories.get_Item(BuiltInCategory.OST_Dimensions);

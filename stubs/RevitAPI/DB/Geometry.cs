@@ -213,7 +213,7 @@ namespace Autodesk.Revit.DB
         public Reference GetEndPointReference(int index)
         {
             CheckEndIndex(index);
-            return new Reference(Owner, this, index);
+            return Owner == null ? null : new Reference(Owner);
         }
 
         internal static void CheckEndIndex(int index)
@@ -753,37 +753,14 @@ namespace Autodesk.Revit.DB
 
     /// <summary>
     /// A reference to an element, or to a piece of its geometry (a face, or one end of a curve).
+    /// Geometry that belongs to no element gives no reference (null), as in Revit.
     /// </summary>
     public class Reference
     {
         public Reference(Element element)
-            : this(element, null, -1)
         {
             if (element == null)
                 throw new ArgumentNullException("element");
-        }
-
-        internal Reference(Element element, GeometryObject geometryObject, int endIndex)
-        {
-            Element = element;
-            GeometryObject = geometryObject;
-            EndIndex = endIndex;
-        }
-
-        // 所指的图元(几何不属于任何图元时为 null)
-        internal Element Element { get; private set; }
-
-        // 所指的几何对象(面或曲线)；指向整个图元时为 null
-        internal GeometryObject GeometryObject { get; private set; }
-
-        // 曲线端点引用的端号 0/1；其他为 -1
-        internal int EndIndex { get; private set; }
-
-        // 曲线端点引用所指的点；其他为 null
-        internal XYZ GetEndPoint()
-        {
-            Curve c = GeometryObject as Curve;
-            return c == null || EndIndex < 0 ? null : c.GetEndPoint(EndIndex);
         }
     }
 }

@@ -154,7 +154,7 @@ namespace Autodesk.Revit.DB
             get
             {
                 Element owner = m_Solid == null ? null : m_Solid.Owner;
-                return owner == null ? null : new Reference(owner, this, -1);
+                return owner == null ? null : new Reference(owner);
             }
         }
 

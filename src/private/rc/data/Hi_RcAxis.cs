@@ -25,7 +25,7 @@ namespace RevitElment
         {
             m_Curve = Curve;
             OnLoad();
-            m_rvtGrid.Name = Name;
+            this.Name = Name;
         }
 
         public Hi_RcAxis(ExternalCommandData cmdData, Grid grid) : base(cmdData)
@@ -117,8 +117,8 @@ namespace RevitElment
             GridType grid = Doc.GetElement(eid) as GridType;
             if (grid != null)
             {
-                Hi_TPara.SetParaValue<int>(grid, BuiltInParameter.GRID_BUBBLE_END_0, 1);
-                Hi_TPara.SetParaValue<int>(grid, BuiltInParameter.GRID_BUBBLE_END_1, 1);
+                Hi_TPara.SetParaValue<int>(grid, BuiltInParameter.GRID_BUBBLE_END_0, nEnd0);
+                Hi_TPara.SetParaValue<int>(grid, BuiltInParameter.GRID_BUBBLE_END_1, nEnd1);
             }
         }
     }

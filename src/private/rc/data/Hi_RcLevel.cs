@@ -136,7 +136,7 @@ namespace RevitElment
             {
                 if (m_rvtLevel != null)
                 {
-                    m_IsStructural = Hi_TPara.GetParaValue<int>(m_rvtLevel, "结构");
+                    m_IsStructural = Hi_TPara.GetParaValue<int>(m_rvtLevel, "建筑楼层");
                 }
                 return m_IsStructural;
             }

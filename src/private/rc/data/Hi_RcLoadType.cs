@@ -29,7 +29,12 @@ namespace RevitElment
         {
             // 命名载荷性质
             string loadName = LoadName(enLoad);
-            LoadNature loadNature = LoadNature.Create(Doc, loadName);
+            LoadNature loadNature = new FilteredElementCollector(Doc).OfClass(typeof(LoadNature))
+                .Cast<LoadNature>().FirstOrDefault(e => e.Name == loadName);
+            if (loadNature == null)
+            {
+                loadNature = LoadNature.Create(Doc, loadName);
+            }
             m_loadNature.Add(loadNature);
 
             // 命名荷载工况
@@ -59,6 +64,7 @@ namespace RevitElment
 
             if (category == null)
             {
+                m_loadCase.Add(null);
                 return false;
             }
             LoadCase loadCase = LoadCase.Create(Doc, loadName, loadNature.Id,loadCaseCategory);
@@ -89,7 +95,7 @@ namespace RevitElment
             FilteredElementCollector collector = new FilteredElementCollector(Doc);
             ICollection<Element> eles = collector.OfClass(typeof(AreaLoadType)).ToElements();
 
-            AreaLoadType areaType = null;
+            AreaLoadType areaType = eles.FirstOrDefault() as AreaLoadType;
             foreach (AreaLoadType ele in eles)
             {
                 // 检查并保有设计专用面荷载类型
@@ -113,7 +119,7 @@ namespace RevitElment
             FilteredElementCollector collectorLine = new FilteredElementCollector(Doc);
             ICollection<Element> elesLine = collectorLine.OfClass(typeof(LineLoadType)).ToElements();
 
-            LineLoadType lineType = null;
+            LineLoadType lineType = elesLine.FirstOrDefault() as LineLoadType;
             foreach (LineLoadType ele in elesLine)
             {
                 // 检查并保有设计专用线荷载类型
@@ -137,7 +143,7 @@ namespace RevitElment
             FilteredElementCollector collectorPoint = new FilteredElementCollector(Doc);
             ICollection<Element> elesPoint = collectorPoint.OfClass(typeof(PointLoadType)).ToElements();
 
-            PointLoadType pointType = null;
+            PointLoadType pointType = elesPoint.FirstOrDefault() as PointLoadType;
             foreach (PointLoadType ele in elesPoint)
             {
                 // 检查并保有设计专用点荷载类型

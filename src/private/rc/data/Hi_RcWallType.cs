@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
@@ -31,6 +32,10 @@ namespace RevitElment
             if(Name != "NULL")
             {
                 m_Name = Name;
+            }
+            else
+            {
+                m_Name = "常规 - " + Thick + "mm";
             }
             m_Thick = Thick;
             Hi_RcTravelElement rcTravel = new Hi_RcTravelElement(cmdData);
@@ -68,7 +73,8 @@ namespace RevitElment
             {
                 m_rvtWallType = wtTemp.Duplicate(m_Name) as WallType;
                 CompoundStructure compStructure = m_rvtWallType.GetCompoundStructure();
-                compStructure.SetLayerWidth(0, m_Thick * 0.0032808398950131);
+                int index = compStructure.GetLayers().ToList().FindIndex(e => e.Function == MaterialFunctionAssignment.Structure);
+                compStructure.SetLayerWidth(index, m_Thick * 0.0032808398950131);
                 // 更新墙构造
                 m_rvtWallType.SetCompoundStructure(compStructure);
                 return true;
