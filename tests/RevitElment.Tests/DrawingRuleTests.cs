@@ -106,7 +106,7 @@ namespace RevitElment.Tests
             Assert.Equal(b.Select(e => e.Id), Tagged(doc, doc.ActiveView, "衬图B").Select(e => e.Id));
         }
 
-        // 按内置参数写、按显示名读，均为 mm：门窗底/顶高度（修正的门），楼梯偏移（修正的楼梯）
+        // 按内置参数写、按显示名读，均为 mm：门窗底/顶高度，楼梯偏移
         [Fact]
         public void ParametersWrittenByBuiltInAreReadBackByNameInMm()
         {

@@ -12,7 +12,7 @@ using static RevitElment.Tests.TestHost;
 
 namespace RevitElment.Tests
 {
-    // 包装类计算的几何规则，及 J1-J8 各自检查的无害错误
+    // 包装类计算的几何规则，及各建模作业检查的无害错误
     public class GeometryRuleTests
     {
         const double Ft = 304.8;
@@ -109,7 +109,7 @@ namespace RevitElment.Tests
             Assert.False(back.IsInclined);
         }
 
-        // J1、J2：无结构平面视图类型、标高名已被占用、无结构标高、轴线过短
+        // 标高与轴网：无结构平面视图类型、标高名已被占用、无结构标高、轴线过短
         [Fact]
         public void LevelAndGridMistakes()
         {
@@ -134,7 +134,7 @@ namespace RevitElment.Tests
             Assert.Single(All<Grid>(doc));
         }
 
-        // J3、J4：已有的墙类型名照用不复制；已有的材质名不再建，包装不持有材质；未知填充类型找不到
+        // 墙类型与材质：已有的墙类型名照用不复制；已有的材质名不再建，包装不持有材质；未知填充类型找不到
         [Fact]
         public void WallTypeAndMaterialNamesInUse()
         {
@@ -155,7 +155,7 @@ namespace RevitElment.Tests
             Assert.Null(again.rvtFillPatter);
         }
 
-        // J6、J7、J8：无标高不建梁和板；闭合点重复的轮廓照建；空洞口轮廓不开洞；斜板上不开洞
+        // 梁、板与洞口：无标高不建梁和板；闭合点重复的轮廓照建；空洞口轮廓不开洞；斜板上不开洞
         [Fact]
         public void MissingLevelRepeatedPointEmptyHoleAndInclinedHost()
         {

@@ -11,7 +11,7 @@ using static RevitElment.Tests.TestHost;
 
 namespace RevitElment.Tests
 {
-    // J1-J8：每个建模工作一个测试，结果从文档读回
+    // 每个建模工作一个测试，结果从文档读回
     public class ModelJobTests
     {
         const double Ft = 304.8;
@@ -29,7 +29,7 @@ namespace RevitElment.Tests
         }
 
         [Fact]
-        public void J1_LevelWithStructuralPlan()
+        public void LevelWithStructuralPlan()
         {
             ExternalCommandData cmd = NewProject(out Document doc);
             Hi_RcLevel lev = new Hi_RcLevel(cmd, 6000, "三层");
@@ -60,7 +60,7 @@ namespace RevitElment.Tests
         }
 
         [Fact]
-        public void J2_LineAndArcGrids()
+        public void LineAndArcGrids()
         {
             ExternalCommandData cmd = NewProject(out Document doc);
             new Hi_RcAxis(cmd, "A", new Mi_Line(P(0, -1000), P(0, 7000)));
@@ -88,7 +88,7 @@ namespace RevitElment.Tests
         }
 
         [Fact]
-        public void J3_WallTypesDuplicatedWithStructureThickness()
+        public void WallTypesDuplicatedWithStructureThickness()
         {
             ExternalCommandData cmd = NewProject(out Document doc);
             new Hi_RcWallType(cmd, 250, "墙 250");
@@ -119,7 +119,7 @@ namespace RevitElment.Tests
         }
 
         [Fact]
-        public void J4_MaterialColourTransparencyAndFillPatterns()
+        public void MaterialColourTransparencyAndFillPatterns()
         {
             ExternalCommandData cmd = NewProject(out Document doc);
             Hi_RcMaterial m = new Hi_RcMaterial(cmd, "C30");
@@ -139,7 +139,7 @@ namespace RevitElment.Tests
         }
 
         [Fact]
-        public void J5_VerticalAndSlantedColumns()
+        public void VerticalAndSlantedColumns()
         {
             ExternalCommandData cmd = NewProject(out Document doc);
             Hi_RcFamilySymbol s400 = new Hi_RcFamilySymbol(cmd, Named<FamilySymbol>(doc, "400 x 400mm"));
@@ -181,7 +181,7 @@ namespace RevitElment.Tests
         }
 
         [Fact]
-        public void J6_BeamAndBrace()
+        public void BeamAndBrace()
         {
             ExternalCommandData cmd = NewProject(out Document doc);
             Hi_RcFamilySymbol sym = new Hi_RcFamilySymbol(cmd, Named<FamilySymbol>(doc, "300 x 600mm"));
@@ -230,7 +230,7 @@ namespace RevitElment.Tests
         }
 
         [Fact]
-        public void J7_FlatFloorWithHoleSlopedFloorAndShapeEdit()
+        public void FlatFloorWithHoleSlopedFloorAndShapeEdit()
         {
             ExternalCommandData cmd = NewProject(out Document doc);
             Hi_RcFloorType ft = new Hi_RcFloorType(cmd, Named<FloorType>(doc, "常规 - 150mm"));
@@ -279,7 +279,7 @@ namespace RevitElment.Tests
         }
 
         [Fact]
-        public void J8_WallAndFloorOpenings()
+        public void WallAndFloorOpenings()
         {
             ExternalCommandData cmd = NewProject(out Document doc);
             Level l1 = Named<Level>(doc, "标高 1");
