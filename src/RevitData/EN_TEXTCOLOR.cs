@@ -5,6 +5,6 @@ namespace RevitData
     {
         Black,
         Red,
-        Gary
+        Gray
     }
 }

@@ -73,7 +73,7 @@ namespace RevitData
         /// <summary>
         /// 对象颜色；未知对象或未打开时为黑色
         /// </summary>
-        public static Color ReturEntColorByID(int nObjID)
+        public static Color ReturnEntColorByID(int nObjID)
         {
             Color color;
             if (m_Open != null && m_Open.m_Colors.TryGetValue(nObjID, out color))

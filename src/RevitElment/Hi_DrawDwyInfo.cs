@@ -19,10 +19,10 @@ namespace RevitElment
 
         Family blackTextFamily = null;      //黑色文字族
         Family redTextFamily = null;        //红色文字族
-        Family garyTextFamily = null;       //灰色文字族
+        Family grayTextFamily = null;       //灰色文字族
         Family blackMTextFamily = null;     //黑色多行文字族
         Family redMTextFamily = null;        //红色多行文字族
-        Family garyMTextFamily = null;      //灰色多行文字族
+        Family grayMTextFamily = null;      //灰色多行文字族
 
         FamilySymbol[] blackTextFs = new FamilySymbol[6];       //0.8mm 1.4mm 2.1mm 2.8mm 4.2mm 8.4mm
         FamilySymbol[] redTextFs = new FamilySymbol[6];         //0.8mm 1.4mm 2.1mm 2.8mm 4.2mm 8.4mm
@@ -175,21 +175,21 @@ namespace RevitElment
         {
             Mi_Line line = new Mi_Line(dim.pt1, dim.pt2);
 
-            double dOffset1 = 0;
-            double dOffset2 = 0;
-            Mi_XYZ footPt = line.GetFoot(dim.ptLn, ref dOffset1, ref dOffset2);
+            double dOffset = 0;
+            double dPara = 0;
+            Mi_XYZ footPt = line.GetFoot(dim.ptLn, ref dOffset, ref dPara);
 
             Mi_XYZ footOri = dim.ptLn - footPt;
             Mi_Curve cvnew = line.TranslateBy(footOri).Copy();
-            cvnew.ZtoZore();
+            cvnew.ZtoZero();
             Mi_Line line1 = cvnew as Mi_Line;
 
-            double dAbsOffset = Math.Abs(dOffset1) - dim.offset;
+            double dAbsOffset = Math.Abs(dOffset) - dim.offset;
 
             Hi_TDwDimension hiDwDim = new Hi_TDwDimension(m_Doc, line1);
             hiDwDim.SetModule(dim.module);
             hiDwDim.SetLenText(dim.dDis);
-            if (dOffset1 < 0)
+            if (dOffset < 0)
             {
                 hiDwDim.SetTopLine(dAbsOffset);
             }
@@ -198,7 +198,7 @@ namespace RevitElment
                 hiDwDim.SetBaseLine(dAbsOffset);
             }
             hiDwDim.CreateDimension();
-            return hiDwDim.FamilyInsance();
+            return hiDwDim.FamilyInstance();
         }
         #region 绘制文字
         /// <summary>
@@ -207,13 +207,13 @@ namespace RevitElment
         private void LoadTextFamilySymbol(Hi_DrawText txt, EN_TEXTCOLOR txtcolor)
         {
             Family fm = null;
-            string txtColorNmae = "";
+            string txtColorName = "";
             FamilySymbol[] fsTemp = null;
 
 
             if (txtcolor == EN_TEXTCOLOR.Black)
             {
-                txtColorNmae = "黑色";
+                txtColorName = "黑色";
                 if (txt.strValue != null)
                 {
                     fm = blackTextFamily;
@@ -227,7 +227,7 @@ namespace RevitElment
             }
             else if (txtcolor == EN_TEXTCOLOR.Red)
             {
-                txtColorNmae = "红色";
+                txtColorName = "红色";
                 if (txt.strValue != null)
                 {
                     fm = redTextFamily;
@@ -239,17 +239,17 @@ namespace RevitElment
                     fsTemp = redMTextFs;
                 }
             }
-            else if (txtcolor == EN_TEXTCOLOR.Gary)
+            else if (txtcolor == EN_TEXTCOLOR.Gray)
             {
-                txtColorNmae = "灰色";
+                txtColorName = "灰色";
                 if (txt.strValue != null)
                 {
-                    fm = garyTextFamily;
+                    fm = grayTextFamily;
                     fsTemp = grayTextFs;
                 }
                 else if (txt.strMtValue != null)
                 {
-                    fm = garyMTextFamily;
+                    fm = grayMTextFamily;
                     fsTemp = grayMTextFs;
                 }
             }
@@ -258,7 +258,7 @@ namespace RevitElment
             if (fm == null)
             {
                 string txtType = txt.strMtValue != null ? "多行文字" : "单行文字";
-                string txtName = "NORRATRO_" + txtType + "_" + txtColorNmae;
+                string txtName = "NORRATRO_" + txtType + "_" + txtColorName;
                 string path = Hi_TFilePath.ReturnProgramPath() + @"Family\文字族\" + txtName + ".rfa";
                 m_Doc.LoadFamily(path, out fm);
                 if (fm == null)
@@ -292,15 +292,15 @@ namespace RevitElment
                             }
                             break;
                         }
-                    case EN_TEXTCOLOR.Gary:
+                    case EN_TEXTCOLOR.Gray:
                         {
                             if (txt.strValue != null)
                             {
-                                garyTextFamily = fm;
+                                grayTextFamily = fm;
                             }
                             else if (txt.strMtValue != null)
                             {
-                                garyMTextFamily = fm;
+                                grayMTextFamily = fm;
                             }
                             break;
                         }
@@ -374,7 +374,7 @@ namespace RevitElment
                     arrayfs = blackMTextFs;
                 }
             }
-            else if (txtcolor == EN_TEXTCOLOR.Gary)
+            else if (txtcolor == EN_TEXTCOLOR.Gray)
             {
                 if (txt.strValue != null)
                 {
@@ -429,7 +429,7 @@ namespace RevitElment
             {
                 fs.Activate();
             }
-            Mi_XYZ pt3 = CalcAlignType(txt, txt.TextPt.Copy());
+            Mi_XYZ pt3 = CalcAlignedPoint(txt, txt.TextPt.Copy());
             XYZ ptt = Hi_TGeo.TransPt(pt3);
             FamilyInstance fsInstance = m_Doc.Create.NewFamilyInstance(ptt, fs, m_curViewPlan);
             if (txt.strMtValue == null)
@@ -468,35 +468,35 @@ namespace RevitElment
         /// <param name="txt"></param>
         /// <param name="point"></param>
         /// <returns></returns>
-        private Mi_XYZ CalcAlignType(Hi_DrawText txt, Mi_XYZ point)
+        private Mi_XYZ CalcAlignedPoint(Hi_DrawText txt, Mi_XYZ point)
         {
             EnumTextAlign WdAlign = (EnumTextAlign)txt.wdAlign;
-            double My_Height1 = 280; //注：280mm是2.8mm文字高度
+            double textHeight = 280; //注：280mm是2.8mm文字高度
             if (txt.dHeight <= 90)
             {
-                My_Height1 = 80;
+                textHeight = 80;
             }
             else if (txt.dHeight > 90 && txt.dHeight <= 150)
             {
-                My_Height1 = 140;
+                textHeight = 140;
             }
             else if (txt.dHeight > 150 && txt.dHeight <= 225)
             {
-                My_Height1 = 210;
+                textHeight = 210;
             }
             else if (txt.dHeight > 225 && txt.dHeight <= 300)
             {
-                My_Height1 = 280;
+                textHeight = 280;
             }
             else if (txt.dHeight > 300 && txt.dHeight <= 480)
             {
-                My_Height1 = 420;
+                textHeight = 420;
             }
             else
             {
-                My_Height1 = 840;
+                textHeight = 840;
             }
-            My_Height1 = (int)(My_Height1 * (100.0 / m_curViewPlan.Scale));
+            textHeight = (int)(textHeight * (100.0 / m_curViewPlan.Scale));
             int MaxCount = 1;
             int Num = 1;
             if (txt.strMtValue != null)
@@ -519,8 +519,8 @@ namespace RevitElment
                 MaxCount = txt.strValue.Length;
             }
 
-            double TranY = My_Height1 * 1.5 * 0.5 * Num;
-            double TranX = My_Height1 * 0.7 * 0.1 * MaxCount;
+            double TranY = textHeight * 1.5 * 0.5 * Num;
+            double TranX = textHeight * 0.7 * 0.1 * MaxCount;
             Mi_XYZ pt = point.Copy();
             switch (WdAlign)
             {

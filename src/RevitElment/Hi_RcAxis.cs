@@ -114,11 +114,11 @@ namespace RevitElment
         public void SetBubble(int nEnd0, int nEnd1)
         {
             ElementId eid = m_rvtGrid.GetTypeId();
-            GridType grid = Doc.GetElement(eid) as GridType;
-            if (grid != null)
+            GridType gridType = Doc.GetElement(eid) as GridType;
+            if (gridType != null)
             {
-                Hi_TPara.SetParaValue<int>(grid, BuiltInParameter.GRID_BUBBLE_END_0, nEnd0);
-                Hi_TPara.SetParaValue<int>(grid, BuiltInParameter.GRID_BUBBLE_END_1, nEnd1);
+                Hi_TPara.SetParaValue<int>(gridType, BuiltInParameter.GRID_BUBBLE_END_0, nEnd0);
+                Hi_TPara.SetParaValue<int>(gridType, BuiltInParameter.GRID_BUBBLE_END_1, nEnd1);
             }
         }
     }

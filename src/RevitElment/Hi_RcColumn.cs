@@ -32,20 +32,20 @@ namespace RevitElment
             Mi_XYZ pt, Hi_RcLevel lev):base(cmdData)
         {
             this.OnLoad(familySymbol.Symbol, pt, lev.rvtLevel);
-            this.IntiData();
+            this.InitData();
         }
         public Hi_RcColumn(
             ExternalCommandData cmdData, Hi_RcFamilySymbol familySymbol,
             Mi_Curve Ln, Hi_RcLevel lev) :base(cmdData)
         {
             this.OnLoad(familySymbol.Symbol, Ln, lev.rvtLevel);
-            this.IntiData();
+            this.InitData();
         }
         public Hi_RcColumn(
             ExternalCommandData cmdData, FamilyInstance rvtColumn):base(cmdData)
         {
             m_rvtColumn = rvtColumn;
-            this.IntiData();
+            this.InitData();
         }
         bool OnLoad(FamilySymbol familySymbol,Mi_XYZ pt, Level lev)
         {
@@ -73,7 +73,7 @@ namespace RevitElment
             Doc.Regenerate();
             return true;
         }
-        void IntiData()
+        void InitData()
         {
             if(m_rvtColumn==null)
             {
@@ -81,7 +81,7 @@ namespace RevitElment
             }
             var symbol = m_rvtColumn.Symbol;
             m_Symbol = new Hi_RcFamilySymbol(commandData, symbol);
-            this.IntiLocation();
+            this.InitLocation();
             m_SlantedType = Hi_TPara.GetParaValue<int>(m_rvtColumn, "柱样式");
             m_TopOffset = Hi_TPara.GetParaValue<double>(m_rvtColumn, "顶部偏移")*304.8;
             m_BaseOffset = Hi_TPara.GetParaValue<double>(m_rvtColumn, "底部偏移")*304.8;
@@ -93,7 +93,7 @@ namespace RevitElment
             m_BaseLevel = new Hi_RcLevel(commandData, baseLev);
 
         }
-        void IntiLocation()
+        void InitLocation()
         {
             LocationPoint lp = m_rvtColumn.Location as LocationPoint;
             if (lp != null)
@@ -141,7 +141,7 @@ namespace RevitElment
                 if(m_rvtColumn != null)
                 {
                     m_rvtColumn.Symbol = value.Symbol;
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -156,7 +156,7 @@ namespace RevitElment
                 if(m_rvtColumn!=null)
                 {
                     Hi_TPara.SetParaValue(m_rvtColumn, BuiltInParameter.FAMILY_BASE_LEVEL_PARAM, value.rvtLevel.Id);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -168,7 +168,7 @@ namespace RevitElment
                 if(m_rvtColumn != null)
                 {
                     Hi_TPara.SetParaValue(m_rvtColumn, BuiltInParameter.FAMILY_TOP_LEVEL_PARAM, value.rvtLevel.Id);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -184,7 +184,7 @@ namespace RevitElment
                 {
                     double valueOffset = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtColumn, BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM, valueOffset);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -200,7 +200,7 @@ namespace RevitElment
                 {
                     double valueOffset = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtColumn, BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM, valueOffset);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -215,7 +215,7 @@ namespace RevitElment
                 if(m_rvtColumn!=null)
                 {
                     Hi_TPara.SetParaValue(m_rvtColumn, BuiltInParameter.SLANTED_COLUMN_TYPE_PARAM, value);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -243,7 +243,7 @@ namespace RevitElment
                         double angle = value - this.Rotate;
                         ElementTransformUtils.RotateElement(Doc, m_rvtColumn.Id, ln, angle);
                     }
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -258,7 +258,7 @@ namespace RevitElment
                 LocationCurve lc = m_rvtColumn.Location as LocationCurve;
                 if (lc == null) return;
                 lc.Curve = Hi_TGeo.TransCv(value.Copy());
-                this.IntiData();
+                this.InitData();
             }
         }
         /// <summary>
@@ -272,7 +272,7 @@ namespace RevitElment
                 LocationPoint lp = m_rvtColumn.Location as LocationPoint;
                 if (lp == null) return;
                 lp.Point = Hi_TGeo.TransPt(value.Copy());
-                this.IntiData();
+                this.InitData();
             }
         }
 

@@ -195,9 +195,9 @@ namespace RevitElment
         private void DrawLineInfo()
         {
             List<Hi_DrawCurve> lstCv = m_cDwy.ReturnLine();
-            int totoalCount = lstCv.Count;
+            int totalCount = lstCv.Count;
 
-            double ratio = 100.0 / totoalCount;
+            double ratio = 100.0 / totalCount;
             int i = 0;
             foreach (Hi_DrawCurve drawCv in lstCv)
             {
@@ -213,7 +213,7 @@ namespace RevitElment
 
                 List<DetailCurve> lstDetailCurve = new List<DetailCurve>();
                 Mi_Curve cv = drawCv.Cv.Copy();
-                ChangeCvDirction(ref cv);
+                ScaleCurve(ref cv);
 
                 if (cv.IsArc && cv.EndPoint1.Equal2D(cv.EndPoint2))
                 {
@@ -248,7 +248,7 @@ namespace RevitElment
 
                 foreach (DetailCurve dtc in lstDetailCurve)
                 {
-                    dtc.LineStyle = CreateLineStyle(drawCv.nWidth, Hi_CstDwyInfo.ReturEntColorByID(drawCv.nObjID));
+                    dtc.LineStyle = CreateLineStyle(drawCv.nWidth, Hi_CstDwyInfo.ReturnEntColorByID(drawCv.nObjID));
 
                     List<string> lstStr = new List<string>() { m_Flag };
 
@@ -264,9 +264,9 @@ namespace RevitElment
         private void DrawPolyLineInfo()
         {
             List<Hi_DrawPolyCurve> lstPoly = m_cDwy.ReturnPoly();
-            int totoalCount = lstPoly.Count;
+            int totalCount = lstPoly.Count;
 
-            double ratio = 100.0 / totoalCount;
+            double ratio = 100.0 / totalCount;
             int i = 0;
             foreach (Hi_DrawPolyCurve drawPoly in lstPoly)
             {
@@ -281,12 +281,12 @@ namespace RevitElment
                     continue;
 
                 Mi_PolyCurve pc = drawPoly.Pc.Copy();
-                ChangePcDirction(ref pc);
+                ScalePolyCurve(ref pc);
 
                 DetailCurveArray dcArray = Hi_TDwBase.CreatePolyCurve(m_Doc, pc, m_curViewPlan);
                 foreach (DetailCurve dtc in dcArray)
                 {
-                    dtc.LineStyle = CreateLineStyle((int)drawPoly.dWidthS[0], Hi_CstDwyInfo.ReturEntColorByID(drawPoly.nObjID));
+                    dtc.LineStyle = CreateLineStyle((int)drawPoly.dWidthS[0], Hi_CstDwyInfo.ReturnEntColorByID(drawPoly.nObjID));
 
                     List<string> lstStr = new List<string>() { m_Flag };
 
@@ -302,9 +302,9 @@ namespace RevitElment
         private void DrawFilledRegionInfo()
         {
             List<Hi_DrawHatch> lstFill = m_cDwy.ReturnHatch();
-            int totoalCount = lstFill.Count;
+            int totalCount = lstFill.Count;
 
-            double ratio = 100.0 / totoalCount;
+            double ratio = 100.0 / totalCount;
             int i = 0;
             foreach (Hi_DrawHatch drawHatch in lstFill)
             {
@@ -323,7 +323,7 @@ namespace RevitElment
                 FilledRegionType frt = Hi_TDwBase.CreateFilledRegionType(m_Doc, color,"NULL");
 
                 Mi_Area area=drawHatch.Area.Copy() as Mi_Area;
-                ChangePcDirction(ref area);
+                ScalePolyCurve(ref area);
 
                 FilledRegion fr = Hi_TDwBase.CreateHatch(m_Doc,area, frt, m_curViewPlan);//区域
 
@@ -343,13 +343,13 @@ namespace RevitElment
             if (lstDM.Count() == 0)
                 return;
 
-            System.Drawing.Color dcColor = Hi_CstDwyInfo.ReturEntColorByID(lstDM[0].nObjID);
+            System.Drawing.Color dcColor = Hi_CstDwyInfo.ReturnEntColorByID(lstDM[0].nObjID);
             Hi_TDwBase.CreateDimensionType(m_Doc, "衬图尺寸标注", new Color(dcColor.R, dcColor.G, dcColor.B),
                 "宋体", 2, 0.7);
 
-            int totoalCount = lstDM.Count;
+            int totalCount = lstDM.Count;
 
-            double ratio = 100.0 / totoalCount;
+            double ratio = 100.0 / totalCount;
             int i = 0;
             foreach (Hi_DrawDim drawDim in lstDM)
             {
@@ -366,20 +366,20 @@ namespace RevitElment
                 //得到尺寸标注数据
 
                 Mi_Line line=new Mi_Line(drawDim.pt1, drawDim.pt2);
-                double para = 0.0, para2 = 0.0;
-                Mi_XYZ ptFt=line.GetFoot(drawDim.ptLn, ref para, ref para2);
+                double dOffset = 0.0, dPara = 0.0;
+                Mi_XYZ ptFt=line.GetFoot(drawDim.ptLn, ref dOffset, ref dPara);
                 Mi_XYZ vec = drawDim.ptLn - ptFt;
 
                 Mi_Curve mCv=line.TranslateBy(vec).Copy();
-                ChangeCvDirction(ref mCv);
+                ScaleCurve(ref mCv);
 
                 Mi_Line drawLine=mCv as Mi_Line;
-                double offset = Math.Abs(para) - drawDim.offset * m_curViewPlan.Scale;
+                double offset = Math.Abs(dOffset) - drawDim.offset * m_curViewPlan.Scale;
 
                 Hi_TDwDimension dm=new Hi_TDwDimension(m_Doc, drawLine);
 
 	            if (!mCv.AdjustTerminal(false))
-                    dm.SetButtonShow();
+                    dm.SetTextFlip();
 
                 if(m_curViewPlan.Scale == 100)
                     dm.SetSize(Hi_TDwDimension.ENUM_DIMENSIONSIZE.SIZE_1);
@@ -387,7 +387,7 @@ namespace RevitElment
                 dm.SetModule(drawDim.module);
                 dm.SetLenText(drawDim.dDis);
 
-                if (para < 0)
+                if (dOffset < 0)
                 {
                     dm.SetTopLine(offset);
                 }
@@ -400,7 +400,7 @@ namespace RevitElment
 
                 List<string> lstStr = new List<string>() { m_Flag };
 
-                Hi_TPara.AddElementEntity(dm.FamilyInsance(), m_Flag, lstStr, lstStr);
+                Hi_TPara.AddElementEntity(dm.FamilyInstance(), m_Flag, lstStr, lstStr);
 
             }
         }
@@ -488,7 +488,7 @@ namespace RevitElment
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_MM;
                             break;
                         case 34:    //中下对齐
-                            textStyle.Align = EN_TEXTALIGN.EN_ALIGN_BP;
+                            textStyle.Align = EN_TEXTALIGN.EN_ALIGN_BM;
                             break;
                         case 48:    //右上对齐
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_TR;
@@ -502,7 +502,7 @@ namespace RevitElment
                     }
 
                     Mi_XYZ pt = drawText.TextPt.Copy();
-                    ChangeJdDirction(ref pt);
+                    ScalePoint(ref pt);
 
                     List<string> lstTxt=new List<string>();
                     if (j == 1)
@@ -552,8 +552,8 @@ namespace RevitElment
             Family family1 = LoadTextFamilySymbolVb();
             Family family2 = LoadTextFamilySymbolHb();
 
-            int totoalCount = lstDT.Count;
-            double ratio = 100.0 / (double)totoalCount;
+            int totalCount = lstDT.Count;
+            double ratio = 100.0 / (double)totalCount;
 
             int i = 0;
             foreach (var drawText in lstDT)
@@ -596,7 +596,7 @@ namespace RevitElment
                 if (!tType.IsActive)
                     tType.Activate();
                 Mi_XYZ pt = drawText.TextPt.Copy();
-                ChangeJdDirction(ref pt);
+                ScalePoint(ref pt);
                 XYZ xyz = Hi_TGeo.TransPt(pt);
                 FamilyInstance fsText = m_Doc.Create.NewFamilyInstance(xyz, tType, m_curViewPlan);
 
@@ -682,20 +682,20 @@ namespace RevitElment
 
         #region 方向变换
 
-        private void ChangeJdDirction(ref Mi_XYZ pt)
+        private void ScalePoint(ref Mi_XYZ pt)
         {
             pt.SetX(pt.X * m_Ratio);
             pt.SetY(pt.Y * m_Ratio);
         }
-        private void ChangeCvDirction(ref Mi_Curve cv)
+        private void ScaleCurve(ref Mi_Curve cv)
         {
             cv.ZoomRatio(m_Ratio);
         }
-        private void ChangePcDirction(ref Mi_PolyCurve pc)
+        private void ScalePolyCurve(ref Mi_PolyCurve pc)
         {
             pc.ZoomRatio(m_Ratio);
         }
-        private void ChangePcDirction(ref Mi_Area pc)
+        private void ScalePolyCurve(ref Mi_Area pc)
         {
             ((Mi_PolyCurve)pc).ZoomRatio(m_Ratio);
         }

@@ -50,7 +50,7 @@ namespace RevitElment
             }
         }
         /*
-        CreateStructrueColumn;创建自定义结构立柱
+        CreateStructureColumn;创建自定义结构立柱
         */
         public void CreateStructureColumn()
         {
@@ -121,7 +121,7 @@ namespace RevitElment
             }
         }
         /*
-        CreateStructrueFraming;创建自定义结构框架
+        CreateStructureFraming;创建自定义结构框架
         */
         public void CreateStructureFraming()
         {

@@ -60,7 +60,7 @@ namespace RevitElment
         public Hi_RcFloor(ExternalCommandData cmdData, Floor flr) : base(cmdData)
         {
             m_rvtFloor = flr;
-            IntiData();
+            InitData();
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace RevitElment
         public Hi_RcFloor(ExternalCommandData cmdData, Hi_RcFloorType floorType, Mi_PolyCurve floorPc, Hi_RcLevel lev) : base(cmdData)
         {
             OnLoad(floorType.floorType, floorPc, lev.rvtLevel);
-            IntiData();
+            InitData();
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace RevitElment
         public Hi_RcFloor(ExternalCommandData cmdData, Hi_RcFloorType floorType, Mi_PolyCurve floorPc, Mi_Line LnSloping, double slope, Hi_RcLevel lev) : base(cmdData)
         {
             OnLoad(floorType.floorType, floorPc, lev.rvtLevel, LnSloping, slope );
-            IntiData();
+            InitData();
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace RevitElment
         /// 初始化数据
         /// </summary>
         /// <remarks></remarks>
-        private void IntiData()
+        private void InitData()
         {
             if (m_rvtFloor == null)
                 return;
@@ -159,7 +159,7 @@ namespace RevitElment
         /// 初始化板面外轮廓
         /// </summary>
         /// <remarks></remarks>
-        private void IntiBoundary()
+        private void InitBoundary()
         {
             if (m_BoundaryPlan != null)
             {
@@ -206,35 +206,35 @@ namespace RevitElment
                     if (maxFace == null)
                         return;
 
-                    foreach (EdgeArray ss in maxFace.EdgeLoops)
+                    foreach (EdgeArray edges in maxFace.EdgeLoops)
                     {
                        
-                        List<Mi_Curve> qpc = new List<Mi_Curve>();
-                        if (ss.Size >= 3)
+                        List<Mi_Curve> curves = new List<Mi_Curve>();
+                        if (edges.Size >= 3)
                         {
-                            for (int j = 0; j < ss.Size; j++)
+                            for (int j = 0; j < edges.Size; j++)
                             {
-                                Curve cv = ss[j].AsCurve();
+                                Curve cv = edges[j].AsCurve();
                                 XYZ p1 = cv.GetEndPoint(0) * 304.8;
                                 XYZ p2 = cv.GetEndPoint(1) * 304.8;
-                                Mi_XYZ m_p1 = new Mi_XYZ(p1.X, p1.Y, p1.Z);
-                                Mi_XYZ m_p2 = new Mi_XYZ(p2.X, p2.Y, p2.Z);
+                                Mi_XYZ mp1 = new Mi_XYZ(p1.X, p1.Y, p1.Z);
+                                Mi_XYZ mp2 = new Mi_XYZ(p2.X, p2.Y, p2.Z);
                                 if (cv.IsCyclic)
                                 {
                                     Arc arc = cv as Arc;
                                     XYZ c = arc.Center * 304.8;
-                                    Mi_XYZ m_c = new Mi_XYZ(c.X, c.Y, c.Z);
-                                    Mi_Arc la = new Mi_Arc(m_p1, m_p2, m_c);
-                                    qpc.Add(la);
+                                    Mi_XYZ mc = new Mi_XYZ(c.X, c.Y, c.Z);
+                                    Mi_Arc la = new Mi_Arc(mp1, mp2, mc);
+                                    curves.Add(la);
                                 }
                                 else
                                 {
-                                    Mi_Line l1 = new Mi_Line(m_p1, m_p2);
-                                    qpc.Add(l1);
+                                    Mi_Line l1 = new Mi_Line(mp1, mp2);
+                                    curves.Add(l1);
                                 }
                             }
-                            Mi_Area qp = new Mi_Area(qpc);
-                            m_BoundaryPlan.Add(qp);
+                            Mi_Area area = new Mi_Area(curves);
+                            m_BoundaryPlan.Add(area);
                         }
                     }
                     break;
@@ -250,11 +250,11 @@ namespace RevitElment
                     int maxIndex = 0;
                     for (int i = 0; i < m_BoundaryPlan.Count; i++)
                     {
-                        Mi_Area qp = m_BoundaryPlan[i];
-                        if (maxSqr < qp.Square())
+                        Mi_Area area = m_BoundaryPlan[i];
+                        if (maxSqr < area.Square())
                         {
                             maxIndex = i;
-                            maxSqr = qp.Square();
+                            maxSqr = area.Square();
                         }
                     }
 
@@ -318,7 +318,7 @@ namespace RevitElment
                 if (m_rvtFloor != null)
                 {
                     Hi_TPara.SetParaValue(m_rvtFloor, BuiltInParameter.LEVEL_PARAM, value.rvtLevel.Id);
-                    IntiData();
+                    InitData();
                 }
             }
         }
@@ -360,7 +360,7 @@ namespace RevitElment
                 {
                     double feet = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtFloor, BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, feet);
-                    IntiData();
+                    InitData();
                 }
             }
         }
@@ -379,7 +379,7 @@ namespace RevitElment
                 if (m_rvtFloor != null)
                 {
                     m_rvtFloor.FloorType = value.floorType;
-                    IntiData();
+                    InitData();
                 }
             }
         }
@@ -398,7 +398,7 @@ namespace RevitElment
                 if (m_rvtFloor != null)
                 {
                     Hi_TPara.SetParaValue(m_rvtFloor, BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL, value);
-                    IntiData();
+                    InitData();
                 }
             }
         }
@@ -412,7 +412,7 @@ namespace RevitElment
         {
             if (m_BoundaryPlan == null)
             {
-                IntiBoundary();
+                InitBoundary();
             }
             return m_BoundaryPlan;
         }
@@ -457,46 +457,46 @@ namespace RevitElment
                     if (maxFace == null)
                         return;
 
-                    List<Mi_Area> hlPC = new List<Mi_Area>();
-                    foreach (EdgeArray ss in maxFace.EdgeLoops)
+                    List<Mi_Area> loops = new List<Mi_Area>();
+                    foreach (EdgeArray edges in maxFace.EdgeLoops)
                     {
 
-                        List<Mi_Curve> qpc = new List<Mi_Curve>();
-                        if (ss.Size >= 3)
+                        List<Mi_Curve> curves = new List<Mi_Curve>();
+                        if (edges.Size >= 3)
                         {
-                            for (int j = 0; j < ss.Size; j++)
+                            for (int j = 0; j < edges.Size; j++)
                             {
-                                Curve cv = ss[j].AsCurve();
+                                Curve cv = edges[j].AsCurve();
                                 Mi_Curve cvmi = Hi_TGeo.TransCv(cv);
-                                qpc.Add(cvmi);
+                                curves.Add(cvmi);
                             }
-                            Mi_Area qp = new Mi_Area(qpc);
-                            hlPC.Add(qp); // 事先添加，避免外轮廓与内孔判断错误
+                            Mi_Area area = new Mi_Area(curves);
+                            loops.Add(area); // 事先添加，避免外轮廓与内孔判断错误
                         }
                     }
 
-                    for (int i = 0; i < hlPC.Count; i++)
+                    for (int i = 0; i < loops.Count; i++)
                     {
-                        Mi_Area HolePC = hlPC[i];
-                        bool IsHoles = false;
-                        for(int j = 0; j < hlPC.Count; j++)
+                        Mi_Area loop = loops[i];
+                        bool isHole = false;
+                        for(int j = 0; j < loops.Count; j++)
                         {
                             if (i == j)
                                 continue;
 
-                            Mi_Area compPC = hlPC[j];
-                            if (compPC.Square() < HolePC.Square()) // 大面积才能判断
+                            Mi_Area compPC = loops[j];
+                            if (compPC.Square() < loop.Square()) // 大面积才能判断
                                 continue;
-                            if (compPC.PtIn(HolePC.BaryCenter(), 50))
+                            if (compPC.PtIn(loop.BaryCenter(), 50))
                             {
-                                IsHoles = true;
+                                isHole = true;
                                 break;
                             }
                         }
-                        if (IsHoles)
-                            holes.Add(HolePC);
+                        if (isHole)
+                            holes.Add(loop);
                         else
-                            plans.Add(HolePC);
+                            plans.Add(loop);
                     }
                     break;
                 }
@@ -570,11 +570,11 @@ namespace RevitElment
                 {
                     return false;
                 }
-                Mi_Area qp = BoundaryPlan()[0];
-                double Z = qp.GetSegCurve(0).EndPoint1.Z;
-                for (int i = 1, loopTo = qp.SegNum - 1; i <= loopTo; i++)
+                Mi_Area area = BoundaryPlan()[0];
+                double Z = area.GetSegCurve(0).EndPoint1.Z;
+                for (int i = 1, loopTo = area.SegNum - 1; i <= loopTo; i++)
                 {
-                    if (Math.Abs(Z - qp.GetSegCurve(i).EndPoint1.Z) > 50 || Math.Abs(Z - qp.GetSegCurve(i).EndPoint2.Z) > 50)
+                    if (Math.Abs(Z - area.GetSegCurve(i).EndPoint1.Z) > 50 || Math.Abs(Z - area.GetSegCurve(i).EndPoint2.Z) > 50)
                     {
                         re = true;
                         break;
@@ -591,17 +591,17 @@ namespace RevitElment
         public void ModifySlab(List<Mi_XYZ> pts)
         {
             Doc.Regenerate();
-            IntiBoundary();
+            InitBoundary();
             if (m_BoundaryPlan.Count == 0)
             {
                 return;
             }
-            Mi_Area qp = m_BoundaryPlan[0];
-            if (qp == null)
+            Mi_Area area = m_BoundaryPlan[0];
+            if (area == null)
             {
                 return;
             }
-            if (qp.Curves.Count > pts.Count)
+            if (area.Curves.Count > pts.Count)
             {
                 return;
             }
@@ -611,17 +611,17 @@ namespace RevitElment
             for(int i = 0; i < edVets.Size; i++)
             {
                 var edVet = edVets[i];
-                double newDis = 0;
+                double newZ = 0;
                 foreach(var p in pts)
                 {
                     var op = Hi_TGeo.TransPt(edVet.Position);
                     if (op.Distance2D(p) < 50)
                     {
-                        newDis = p.Z;
+                        newZ = p.Z;
                         break;
                     }
                 }
-                m_rvtFloor.SlabShapeEditor.ModifySubElement(edVets[i], newDis * 0.0032808398950131);
+                m_rvtFloor.SlabShapeEditor.ModifySubElement(edVets[i], newZ * 0.0032808398950131);
             }
         }
 

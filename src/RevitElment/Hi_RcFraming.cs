@@ -33,17 +33,17 @@ namespace RevitElment
             Mi_Curve curve, Hi_RcLevel lev, bool isBrace=false):base(cmdData)
         {
             if (!OnLoad(familySymbol.Symbol, curve, lev.rvtLevel, isBrace)) return;
-            this.IntiData();
+            this.InitData();
         }
         bool OnLoad(FamilySymbol familySymbol, Mi_Curve curve
             , Level lev, bool isBrace)
         {
             try
             {
-                var strType = StructuralType.Beam;
+                var structuralType = StructuralType.Beam;
                 if (isBrace)
                 {
-                    strType = StructuralType.Brace;
+                    structuralType = StructuralType.Brace;
                 }
                 Curve actualLine= Hi_TGeo.TransCv(curve.Copy());
                 if (familySymbol.IsActive == false)
@@ -51,7 +51,7 @@ namespace RevitElment
                     familySymbol.Activate();
                 }
                 this.m_rvtBeam = Doc.Create.NewFamilyInstance(actualLine,
-                    familySymbol, lev, strType);
+                    familySymbol, lev, structuralType);
                 Doc.Regenerate();
                 return true;
             }
@@ -64,12 +64,12 @@ namespace RevitElment
             ExternalCommandData cmdData, FamilyInstance rvtBeam):base(cmdData)
         {
             m_rvtBeam = rvtBeam;
-            this.IntiData();
+            this.InitData();
         }
-        void IntiData()
+        void InitData()
         {
             if (m_rvtBeam == null) return;
-            this.IntiCurve();
+            this.InitCurve();
             m_Symbol = new Hi_RcFamilySymbol(commandData, m_rvtBeam.Symbol);
             m_ElevEnd0 =Hi_TPara.GetParaValue<double>(
                 m_rvtBeam, "起点标高偏移")*304.8;
@@ -88,7 +88,7 @@ namespace RevitElment
             Level lev = Doc.GetElement(id) as Level;
             m_RefLevel = new Hi_RcLevel(commandData, lev);
         }
-        void IntiCurve()
+        void InitCurve()
         {
             Location rvtLocation0 = m_rvtBeam.Location;
             if (rvtLocation0 == null) 
@@ -125,7 +125,7 @@ namespace RevitElment
                 if (m_rvtBeam != null)
                 {
                     m_rvtBeam.Symbol = value.Symbol;
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -153,7 +153,7 @@ namespace RevitElment
                     double valueTemp = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION, valueTemp);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -170,7 +170,7 @@ namespace RevitElment
                     double valueTemp = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION, valueTemp);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -307,7 +307,7 @@ namespace RevitElment
                     double valueTemp = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.Y_OFFSET_VALUE, valueTemp);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -349,7 +349,7 @@ namespace RevitElment
                     int valueTemp = value;
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.Y_JUSTIFICATION, valueTemp);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -366,7 +366,7 @@ namespace RevitElment
                     double valueTemp = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.Z_OFFSET_VALUE, valueTemp);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -382,7 +382,7 @@ namespace RevitElment
                 {
                     Hi_TPara.SetParaValue(
                         m_rvtBeam, BuiltInParameter.INSTANCE_REFERENCE_LEVEL_PARAM, value.rvtLevel.Id);
-                    this.IntiData();
+                    this.InitData();
                 }
             }
         }
@@ -400,10 +400,10 @@ namespace RevitElment
                     rvtLocation as LocationCurve;
                 if (locationCurve == null) return;
                 locationCurve.Curve = Hi_TGeo.TransCv(value);
-                this.IntiData();
+                this.InitData();
             }
         }
-        public Mi_Curve ActrualCurve
+        public Mi_Curve EccCurve
         {
             get
             {
@@ -467,7 +467,7 @@ namespace RevitElment
                 }
             }
         }
-        public double StartElavation
+        public double StartElevation
         {
             get
             {
@@ -511,7 +511,7 @@ namespace RevitElment
                 }
             }
         }
-        public double EndElavation
+        public double EndElevation
         {
             get
             {

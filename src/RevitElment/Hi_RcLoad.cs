@@ -78,10 +78,10 @@ namespace RevitElment
 
             Autodesk.Revit.DB.XYZ loaddir = Hi_TGeo.TransPt(normal);
             Plane plane= Plane.CreateByNormalAndOrigin(Hi_TGeo.TransPt(normal), origin);
-            SketchPlane skectplane = SketchPlane.Create(Doc, plane);
+            SketchPlane sketchPlane = SketchPlane.Create(Doc, plane);
             Autodesk.Revit.DB.XYZ rvtpt1 = Hi_TGeo.TransPt(pt1);
             Autodesk.Revit.DB.XYZ rvtpt2 = Hi_TGeo.TransPt(pt2);
-            m_lineLoad = LineLoad.Create(Doc, rvtpt1, rvtpt2, loaddir, origin, loadtype.LineLoadType(),skectplane);
+            m_lineLoad = LineLoad.Create(Doc, rvtpt1, rvtpt2, loaddir, origin, loadtype.LineLoadType(),sketchPlane);
             Hi_TPara.SetParaValue(m_lineLoad, BuiltInParameter.LOAD_USE_LOCAL_COORDINATE_SYSTEM, 0);
             Hi_TPara.SetParaValue(m_lineLoad, BuiltInParameter.LOAD_CASE_ID, loadtype.ReturnLoadCase(enType).Id);
         }
@@ -93,8 +93,8 @@ namespace RevitElment
             Autodesk.Revit.DB.XYZ origin = new Autodesk.Revit.DB.XYZ(0, 0, 0);
 
             Plane plane = Plane.CreateByNormalAndOrigin(loaddir, origin);
-            SketchPlane skectplane = SketchPlane.Create(Doc, plane);
-            m_pointLoad = PointLoad.Create(Doc, pt, loaddir, origin,loadtype.PointLoadType(),skectplane);
+            SketchPlane sketchPlane = SketchPlane.Create(Doc, plane);
+            m_pointLoad = PointLoad.Create(Doc, pt, loaddir, origin,loadtype.PointLoadType(),sketchPlane);
             Hi_TPara.SetParaValue(m_pointLoad, BuiltInParameter.LOAD_CASE_ID, loadtype.ReturnLoadCase(enType).Id);
         }
        
@@ -103,24 +103,24 @@ namespace RevitElment
         /// <summary>
         /// 设置线荷载值
         /// </summary>
-        public void SetLineLoadValue( int type, int nDir, int point, double value)
+        public void SetLineLoadValue( int type, int nDir, int nEnd, double value)
         {
             if (type == 0)
             {
-                SetLineForce(nDir, point, value);
+                SetLineForce(nDir, nEnd, value);
             }
             else if (type == 1)
             {
-                SetLineMoment(nDir, point, value);
+                SetLineMoment(nDir, nEnd, value);
 
             }
         }
         /// <summary>
         /// 设置直梁荷载
         /// </summary>
-        public void SetLineForce( int nDir, int point, double value)
+        public void SetLineForce( int nDir, int nEnd, double value)
         {
-            if (point == 0)
+            if (nEnd == 0)
             {
                 if (nDir == 0)
                 {
@@ -154,9 +154,9 @@ namespace RevitElment
         /// <summary>
         /// 设置直梁荷载
         /// </summary>
-        public void SetLineMoment(int nDir, int point, double value)
+        public void SetLineMoment(int nDir, int nEnd, double value)
         {
-            if (point == 0)
+            if (nEnd == 0)
             {
                 if (nDir == 0)
                 {

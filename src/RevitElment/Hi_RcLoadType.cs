@@ -184,7 +184,7 @@ namespace RevitElment
             return loadName;
         }
 
-        public LoadNature RetrunLoadNature(ENUM_RCLOADTYPE enType)
+        public LoadNature ReturnLoadNature(ENUM_RCLOADTYPE enType)
         {
             if(enType == ENUM_RCLOADTYPE.EN_DEADLOAD)
             {

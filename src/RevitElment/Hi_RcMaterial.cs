@@ -10,7 +10,7 @@ namespace RevitElment
 {
     public class Hi_RcMaterial: Hi_RcCommandData
     {
-        FillPatternElement  m_rvtFillPatter;
+        FillPatternElement  m_rvtFillPattern;
         Material            m_rvtMaterial;
         string				m_Name = "";
         Color				m_Color = new Color(255,0,0);
@@ -115,11 +115,11 @@ namespace RevitElment
             }
         }
 
-        public FillPatternElement rvtFillPatter
+        public FillPatternElement rvtFillPattern
         {
             get
             {
-                return m_rvtFillPatter;
+                return m_rvtFillPattern;
             }
         }
 
@@ -155,14 +155,14 @@ namespace RevitElment
 
             // 返回材料填充类型
             FilteredElementCollector collector = new FilteredElementCollector(doc);
-            List<FillPatternElement> q = collector.OfClass(typeof(FillPatternElement)).Cast<FillPatternElement>().ToList();
+            List<FillPatternElement> patterns = collector.OfClass(typeof(FillPatternElement)).Cast<FillPatternElement>().ToList();
 
-            foreach (FillPatternElement pattern in q)
+            foreach (FillPatternElement pattern in patterns)
             {
                 if (pattern.Id.IntegerValue == nID || pattern.UniqueId == strGUID ||
                     pattern.Name == strNameCH || pattern.Name == strEngName)
                 {
-                    m_rvtFillPatter = pattern;
+                    m_rvtFillPattern = pattern;
                     return;
                 }
             }

@@ -19,7 +19,7 @@ namespace RevitElment
         private double m_BtnOffset;
         private double m_TopOffset;
         private Hi_RcLevel m_BaseConstraint;
-        private Hi_RcLevel m_HightType;
+        private Hi_RcLevel m_TopConstraint;
         private Hi_RcWall m_Host;
         private Hi_RcFloor m_HostFloor;
         private Mi_Area m_SlabHolePoly;
@@ -35,7 +35,7 @@ namespace RevitElment
             : base(cmdData)
         {
             this.m_rvtOpening = open;
-            IntiData();
+            InitData();
         }
         /// <summary>
         /// 创建洞口
@@ -50,7 +50,7 @@ namespace RevitElment
             Autodesk.Revit.DB.XYZ pt1 = Hi_TGeo.TransPt(ptLB.Copy());
             Autodesk.Revit.DB.XYZ pt2 = Hi_TGeo.TransPt(ptRT.Copy());
             m_rvtOpening =  this.Doc.Create.NewOpening(waHost.wall, pt1, pt2);
-            IntiData();
+            InitData();
         }
         /// <summary>
         /// 创建非斜板上的洞口
@@ -76,14 +76,14 @@ namespace RevitElment
                 }
 
                 m_rvtOpening = this.Doc.Create.NewOpening(sbHost.Instance, array, false);
-                IntiData();
+                InitData();
             }
         }
         #endregion
         /// <summary>
         /// 基础数据
         /// </summary>
-        private void IntiData()
+        private void InitData()
         {
             if (m_rvtOpening == null) return;
             //洞口位于剪力墙中
@@ -100,12 +100,12 @@ namespace RevitElment
                 m_PointRt = Hi_TGeo.TransPt(pt2).Copy();
                 m_BtnOffset = Hi_TPara.GetParaValue<double>(m_rvtOpening, "底部偏移") * 304.8;
                 m_TopOffset = Hi_TPara.GetParaValue<double>(m_rvtOpening, "顶部偏移") * 304.8;
-                ElementId level1 = Hi_TPara.GetParaValue<ElementId>(m_rvtOpening, "底部约束");
-                Level baselevel = Doc.GetElement(level1) as Autodesk.Revit.DB.Level;
+                ElementId baseLevelId = Hi_TPara.GetParaValue<ElementId>(m_rvtOpening, "底部约束");
+                Level baselevel = Doc.GetElement(baseLevelId) as Autodesk.Revit.DB.Level;
                 m_BaseConstraint = new Hi_RcLevel(commandData, baselevel);
-                ElementId level2 = Hi_TPara.GetParaValue<ElementId>(m_rvtOpening, "顶部约束");
-                Level hightlevel = Doc.GetElement(level2) as Autodesk.Revit.DB.Level;
-                m_HightType = new Hi_RcLevel(commandData, hightlevel);
+                ElementId topLevelId = Hi_TPara.GetParaValue<ElementId>(m_rvtOpening, "顶部约束");
+                Level topLevel = Doc.GetElement(topLevelId) as Autodesk.Revit.DB.Level;
+                m_TopConstraint = new Hi_RcLevel(commandData, topLevel);
                 m_Host = new Hi_RcWall(commandData, wall);
 
             }
@@ -185,7 +185,7 @@ namespace RevitElment
                 {
                     double british_value = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtOpening, BuiltInParameter.WALL_BASE_OFFSET,british_value);
-                    IntiData();
+                    InitData();
                 }
             }
         }
@@ -201,7 +201,7 @@ namespace RevitElment
                 {
                     double british_value = Hi_TGeo.British(value);
                     Hi_TPara.SetParaValue(m_rvtOpening, BuiltInParameter.WALL_TOP_OFFSET, british_value);
-                    IntiData();
+                    InitData();
                 }
             }
         }
@@ -216,22 +216,22 @@ namespace RevitElment
                 if (m_rvtOpening != null)
                 {
                     Hi_TPara.SetParaValue(m_rvtOpening, BuiltInParameter.WALL_BASE_CONSTRAINT, value.rvtLevel.Id);
-                    IntiData();
+                    InitData();
                 }
             }
         }
         /// <summary>
         /// 洞口的顶部约束
         /// </summary>
-        public  Hi_RcLevel HightType
+        public  Hi_RcLevel TopConstraint
         {
-            get { return m_HightType; }
+            get { return m_TopConstraint; }
             set
             {
                 if (m_rvtOpening != null)
                 {
                     Hi_TPara.SetParaValue(m_rvtOpening, BuiltInParameter.WALL_HEIGHT_TYPE , value.rvtLevel.Id);
-                    IntiData();
+                    InitData();
                 }
             }
         }

@@ -340,26 +340,26 @@ namespace RevitElment
 
         public List<Hi_RcFamilySymbol> ReturnDoorSymbol()
         {
-            List<Hi_RcFamilySymbol> hi_RcDoors = ReturnFamilySymbol(BuiltInCategory.OST_Doors);
-            return hi_RcDoors;
+            List<Hi_RcFamilySymbol> hi_RcFamilySymbols = ReturnFamilySymbol(BuiltInCategory.OST_Doors);
+            return hi_RcFamilySymbols;
         }
 
         public List<Hi_RcFamilySymbol> ReturnExistDoorSymbol()
         {
-            List<Hi_RcFamilySymbol> hi_RcDoors = new List<Hi_RcFamilySymbol>();
+            List<Hi_RcFamilySymbol> hi_RcFamilySymbols = new List<Hi_RcFamilySymbol>();
 
             List<Hi_RcDoor> doors = ReturnDoor();
             foreach (Hi_RcDoor door in doors)
             {
                 Hi_RcFamilySymbol hd = door.Symbol;
-                bool isExist = hi_RcDoors.Exists((Hi_RcFamilySymbol e) => e.Symbol.Id.IntegerValue == hd.Symbol.Id.IntegerValue);
+                bool isExist = hi_RcFamilySymbols.Exists((Hi_RcFamilySymbol e) => e.Symbol.Id.IntegerValue == hd.Symbol.Id.IntegerValue);
                 if (!isExist)
                 {
-                    hi_RcDoors.Add(hd);
+                    hi_RcFamilySymbols.Add(hd);
                 }
             }
 
-            return hi_RcDoors;
+            return hi_RcFamilySymbols;
         }
 
         public List<Hi_RcFamily> ReturnExistDoorFamily()
@@ -388,8 +388,8 @@ namespace RevitElment
 
             foreach (FamilyInstance fi in ReturnFamilyInstance(BuiltInCategory.OST_Windows))
             {
-                Hi_RcWindow hi_RcDoor = new Hi_RcWindow(commandData, fi);
-                hi_RcWindows.Add(hi_RcDoor);
+                Hi_RcWindow hi_RcWindow = new Hi_RcWindow(commandData, fi);
+                hi_RcWindows.Add(hi_RcWindow);
             }
 
             return hi_RcWindows;
@@ -397,8 +397,8 @@ namespace RevitElment
 
         public List<Hi_RcFamilySymbol> ReturnWindowSymbol()
         {
-            List<Hi_RcFamilySymbol> hi_RcDoors = ReturnFamilySymbol(BuiltInCategory.OST_Windows);
-            return hi_RcDoors;
+            List<Hi_RcFamilySymbol> hi_RcFamilySymbols = ReturnFamilySymbol(BuiltInCategory.OST_Windows);
+            return hi_RcFamilySymbols;
         }
 
         public List<Hi_RcFamilySymbol> ReturnExistWindowSymbol()
@@ -512,17 +512,17 @@ namespace RevitElment
 
                             RevitGeo.Mi_Line l = RevitTool.Hi_TGeo.TransCv(hop.Instance.BoundaryCurves[0] as Line) as RevitGeo.Mi_Line;
                             RevitGeo.Mi_XYZ v = l.DirectionAt(0).Vector();
-                            RevitGeo.Mi_Line il = RevitTool.Hi_TGeo.TransCv(hop.Instance.BoundaryCurves[1]) as RevitGeo.Mi_Line;
+                            RevitGeo.Mi_Line l2 = RevitTool.Hi_TGeo.TransCv(hop.Instance.BoundaryCurves[1]) as RevitGeo.Mi_Line;
 
                             if (Math.Abs(v.X) > Math.Abs(v.Y))
                             {
                                 w = (int)Math.Round(l.Length());
-                                h = (int)Math.Round(il.Length());
+                                h = (int)Math.Round(l2.Length());
                             }
                             else
                             {
                                 h = (int)Math.Round(l.Length());
-                                w = (int)Math.Round(il.Length());
+                                w = (int)Math.Round(l2.Length());
                             }
 
                             bool isExist = false;
@@ -544,8 +544,8 @@ namespace RevitElment
 
                         if ((hop.Instance.BoundaryCurves[0] as Arc) != null)
                         {
-                            RevitGeo.Mi_Arc v1 = RevitTool.Hi_TGeo.TransCv(hop.Instance.BoundaryCurves[0] as Arc) as RevitGeo.Mi_Arc;
-                            int r = (int)Math.Round(v1.Radius);
+                            RevitGeo.Mi_Arc arc = RevitTool.Hi_TGeo.TransCv(hop.Instance.BoundaryCurves[0] as Arc) as RevitGeo.Mi_Arc;
+                            int r = (int)Math.Round(arc.Radius);
                             bool isExist = false;
                             for (int i = 0; i < width.Count; i++)
                             {
@@ -710,22 +710,22 @@ namespace RevitElment
             {
                 if (Stairs.IsByComponent(Doc, ele))
                 {
-                    string st = "";
-                    Stairs stoc = Doc.GetElement(ele) as Stairs;
-                    ParameterSet paras = stoc.Parameters;
+                    string typeName = "";
+                    Stairs stairs = Doc.GetElement(ele) as Stairs;
+                    ParameterSet paras = stairs.Parameters;
                     foreach (Parameter para in paras)
                     {
                         if (para.Definition.Name == LabelUtils.GetLabelFor(BuiltInParameter.ELEM_TYPE_PARAM))
                         {
-                            st = para.AsValueString();
+                            typeName = para.AsValueString();
                             break;
                         }
                     }
                     foreach (Hi_RcStairType ht in ReturnStairType())
                     {
-                        if (st == ht.Name)
+                        if (typeName == ht.Name)
                         {
-                            Hi_RcStair hr_stair = new Hi_RcStair(commandData, stoc, ht, ele);
+                            Hi_RcStair hr_stair = new Hi_RcStair(commandData, stairs, ht, ele);
                             rcstrs.Add(hr_stair);
                             break;
                         }

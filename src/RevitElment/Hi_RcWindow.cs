@@ -12,17 +12,17 @@ namespace RevitElment
 {
     public class Hi_RcWindow : Hi_RcCommandData
     {
-        private Autodesk.Revit.DB.FamilyInstance m_rvtWindows;
+        private Autodesk.Revit.DB.FamilyInstance m_rvtWindow;
 
-        public Hi_RcWindow(Autodesk.Revit.UI.ExternalCommandData cmdData, Autodesk.Revit.DB.FamilyInstance door)
+        public Hi_RcWindow(Autodesk.Revit.UI.ExternalCommandData cmdData, Autodesk.Revit.DB.FamilyInstance window)
             : base(cmdData)
         {
-            m_rvtWindows = door;
+            m_rvtWindow = window;
         }
 
         public Autodesk.Revit.DB.FamilyInstance Instance
         {
-            get { return m_rvtWindows; }
+            get { return m_rvtWindow; }
         }
 
 
@@ -31,18 +31,18 @@ namespace RevitElment
             get
             {
                 Autodesk.Revit.DB.Level level = null;
-                if (m_rvtWindows != null)
+                if (m_rvtWindow != null)
                 {
-                    Autodesk.Revit.DB.ElementId levelid = m_rvtWindows.GetParaValue<Autodesk.Revit.DB.ElementId>("标高");
+                    Autodesk.Revit.DB.ElementId levelid = m_rvtWindow.GetParaValue<Autodesk.Revit.DB.ElementId>("标高");
                     level = Doc.GetElement(levelid) as Autodesk.Revit.DB.Level;
                 }
                 return new Hi_RcLevel(commandData, level);
             }
             set
             {
-                if (m_rvtWindows != null)
+                if (m_rvtWindow != null)
                 {
-                    m_rvtWindows.SetParaValue(BuiltInParameter.FAMILY_LEVEL_PARAM, value.rvtLevel.Id);
+                    m_rvtWindow.SetParaValue(BuiltInParameter.FAMILY_LEVEL_PARAM, value.rvtLevel.Id);
                 }
             }
         }
@@ -52,19 +52,19 @@ namespace RevitElment
             get
             {
                 double ret = 0;
-                if (m_rvtWindows != null)
+                if (m_rvtWindow != null)
                 {
-                    ret = m_rvtWindows.GetParaValue<double>("底高度");
+                    ret = m_rvtWindow.GetParaValue<double>("底高度");
                     ret *= 304.8;
                 }
                 return ret;
             }
             set
             {
-                if (m_rvtWindows != null)
+                if (m_rvtWindow != null)
                 {
                     double dv = value.British();
-                    m_rvtWindows.SetParaValue(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM, dv);
+                    m_rvtWindow.SetParaValue(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM, dv);
                 }
             }
         }
@@ -73,19 +73,19 @@ namespace RevitElment
             get
             {
                 double ret = 0;
-                if (m_rvtWindows != null)
+                if (m_rvtWindow != null)
                 {
-                    ret = m_rvtWindows.GetParaValue<double>("顶高度");
+                    ret = m_rvtWindow.GetParaValue<double>("顶高度");
                     ret *= 304.8;
                 }
                 return ret;
             }
             set
             {
-                if (m_rvtWindows != null)
+                if (m_rvtWindow != null)
                 {
                     double dv = value.British();
-                    m_rvtWindows.SetParaValue(BuiltInParameter.INSTANCE_HEAD_HEIGHT_PARAM, dv);
+                    m_rvtWindow.SetParaValue(BuiltInParameter.INSTANCE_HEAD_HEIGHT_PARAM, dv);
                 }
             }
         }
@@ -95,17 +95,17 @@ namespace RevitElment
             get
             {
                 FamilySymbol symbol = null;
-                if (m_rvtWindows != null)
+                if (m_rvtWindow != null)
                 {
-                    symbol = m_rvtWindows.Symbol;
+                    symbol = m_rvtWindow.Symbol;
                 }
                 return new Hi_RcFamilySymbol(commandData, symbol);
             }
             set
             {
-                if (m_rvtWindows != null)
+                if (m_rvtWindow != null)
                 {
-                    m_rvtWindows.Symbol = value.Symbol;
+                    m_rvtWindow.Symbol = value.Symbol;
                 }
             }
         }
@@ -114,7 +114,7 @@ namespace RevitElment
         {
             get
             {
-                Autodesk.Revit.DB.Element host = m_rvtWindows.Host;
+                Autodesk.Revit.DB.Element host = m_rvtWindow.Host;
                 if (host == null)
                 {
                     return null;
@@ -132,7 +132,7 @@ namespace RevitElment
         {
             get
             {
-                Autodesk.Revit.DB.LocationPoint location = m_rvtWindows.Location as Autodesk.Revit.DB.LocationPoint;
+                Autodesk.Revit.DB.LocationPoint location = m_rvtWindow.Location as Autodesk.Revit.DB.LocationPoint;
                 if (location == null)
                 {
                     return null;
@@ -147,7 +147,7 @@ namespace RevitElment
             }
             set
             {
-                Autodesk.Revit.DB.LocationPoint location = m_rvtWindows.Location as Autodesk.Revit.DB.LocationPoint;
+                Autodesk.Revit.DB.LocationPoint location = m_rvtWindow.Location as Autodesk.Revit.DB.LocationPoint;
                 if (location == null)
                 {
                     return;

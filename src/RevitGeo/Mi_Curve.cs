@@ -70,7 +70,7 @@ namespace RevitGeo
         }
 
         // Z 置零，原地修改
-        public void ZtoZore()
+        public void ZtoZero()
         {
             foreach (Mi_XYZ p in Points())
                 p.SetZ(0);

@@ -8,7 +8,7 @@ namespace RevitTool
         EN_ALIGN_BL,
         EN_ALIGN_TM,
         EN_ALIGN_MM,
-        EN_ALIGN_BP,        // 中下（拼写沿用调用者，按规律应为 BM）
+        EN_ALIGN_BM,
         EN_ALIGN_TR,
         EN_ALIGN_MR,
         EN_ALIGN_BR

@@ -23,7 +23,7 @@ namespace RevitTool
         double m_LenText;               // 显示的长度 mm
         double m_TopLine;               // 上引线长度 mm
         double m_BaseLine;              // 下引线长度 mm
-        bool m_bButtonShow;             // 文字翻转
+        bool m_bTextFlip;               // 文字翻转
         ENUM_DIMENSIONSIZE m_Size = ENUM_DIMENSIONSIZE.SIZE_1;
         FamilyInstance m_Instance;
 
@@ -54,9 +54,9 @@ namespace RevitTool
         }
 
         // 文字放到尺寸线另一侧
-        public void SetButtonShow()
+        public void SetTextFlip()
         {
-            m_bButtonShow = true;
+            m_bTextFlip = true;
         }
 
         public void SetSize(ENUM_DIMENSIONSIZE size)
@@ -78,11 +78,11 @@ namespace RevitTool
             Hi_TPara.SetParaValue(m_Instance, "模数", m_Module);
             Hi_TPara.SetParaValue(m_Instance, "上引线长度", Hi_TGeo.British(m_TopLine));
             Hi_TPara.SetParaValue(m_Instance, "下引线长度", Hi_TGeo.British(m_BaseLine));
-            Hi_TPara.SetParaValue(m_Instance, "文字翻转", m_bButtonShow ? 1 : 0);
+            Hi_TPara.SetParaValue(m_Instance, "文字翻转", m_bTextFlip ? 1 : 0);
         }
 
-        // 放置的实例（拼写沿用调用者）
-        public FamilyInstance FamilyInsance()
+        // 放置的实例
+        public FamilyInstance FamilyInstance()
         {
             return m_Instance;
         }

@@ -55,7 +55,7 @@ namespace RevitTool
             {
                 case EN_TEXTALIGN.EN_ALIGN_TM:
                 case EN_TEXTALIGN.EN_ALIGN_MM:
-                case EN_TEXTALIGN.EN_ALIGN_BP:
+                case EN_TEXTALIGN.EN_ALIGN_BM:
                     return HorizontalTextAlignment.Center;
                 case EN_TEXTALIGN.EN_ALIGN_TR:
                 case EN_TEXTALIGN.EN_ALIGN_MR:

@@ -152,7 +152,7 @@ namespace RevitElment.Tests
             Assert.Null(again.rvtMaterial);
             Assert.Equal(0, Named<Material>(doc, "C30").get_Parameter(BuiltInParameter.MATERIAL_TRANSPARENCY).AsInteger());
             again.ReturnFillPatternElement(doc, 7);
-            Assert.Null(again.rvtFillPatter);
+            Assert.Null(again.rvtFillPattern);
         }
 
         // 梁、板与洞口：无标高不建梁和板；闭合点重复的轮廓照建；空洞口轮廓不开洞；斜板上不开洞

@@ -53,7 +53,7 @@ namespace RevitElment.Tests
             Hi_RcLoad moment = new Hi_RcLoad(cmd, P(0, 0, 3000), types, RC.EN_DEADLOAD);
             moment.SetPointLoadValue(1, 0, 2.0);
             Assert.Equal(-2000 / (0.3048 * 0.3048), moment.ReturnPointLoad().get_Parameter(BIP.LOAD_MOMENT_MX).AsDouble(), 6);
-            Assert.Equal(types.RetrunLoadNature(RC.EN_LIVELOAD).Id, new Hi_RcLoadType(cmd).RetrunLoadNature(RC.EN_LIVELOAD).Id);
+            Assert.Equal(types.ReturnLoadNature(RC.EN_LIVELOAD).Id, new Hi_RcLoadType(cmd).ReturnLoadNature(RC.EN_LIVELOAD).Id);
             Assert.Equal("恒载|活载", Names(All<LoadNature>(doc)));
         }
 
