@@ -57,7 +57,7 @@ namespace RevitElment
         /// <returns></returns>
         public GraphicsStyle CreateLineStyle(int nThick, System.Drawing.Color dcColor)
         {
-            int nSetThick = (int)(nThick / 18);
+            int nSetThick = nThick / 18;
             if (nSetThick == 0)
             {
                 nSetThick = 1;
@@ -130,8 +130,7 @@ namespace RevitElment
         {
             Mi_PolyCurve pc = polyCv.Pc.Copy();      //需要返回的线
 
-            DetailCurveArray arrResult = Hi_TDwBase.CreatePolyCurve(m_Doc, pc, m_curViewPlan);
-            return arrResult;
+            return Hi_TDwBase.CreatePolyCurve(m_Doc, pc, m_curViewPlan);
 
         }
         /// <summary>

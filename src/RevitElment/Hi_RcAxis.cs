@@ -78,8 +78,7 @@ namespace RevitElment
                 {
                     return null;
                 }
-                Mi_Curve curve = Hi_TGeo.TransCv(m_rvtGrid.Curve);
-                return curve;
+                return Hi_TGeo.TransCv(m_rvtGrid.Curve);
             }
         }
 

@@ -79,8 +79,7 @@ namespace RevitElment
             {
                 return;
             }
-            var symbol = m_rvtColumn.Symbol;
-            m_Symbol = new Hi_RcFamilySymbol(commandData, symbol);
+            m_Symbol = new Hi_RcFamilySymbol(commandData, m_rvtColumn.Symbol);
             this.InitLocation();
             m_SlantedType = Hi_TPara.GetParaValue<int>(m_rvtColumn, "柱样式");
             m_TopOffset = Hi_TPara.GetParaValue<double>(m_rvtColumn, "顶部偏移")*304.8;

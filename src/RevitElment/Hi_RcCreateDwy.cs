@@ -463,40 +463,40 @@ namespace RevitElment
 
                     textStyle.Rotate = (Mi_Angle)drawText.dAng;
 
-                    switch (drawText.wdAlign)
+                    switch ((EnumTextAlign)drawText.wdAlign)
                     {
-                        case 0:   //左上对齐
-                        case 16:
+                        case EnumTextAlign.LeftBase:   //左上对齐
+                        case EnumTextAlign.LeftTop:
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_TL;
                             break;
-                        case 1:     //左中对齐
-                        case 17:
+                        case EnumTextAlign.MidBase:     //左中对齐
+                        case EnumTextAlign.LeftMid:
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_ML;
                             break;
-                        case 2:     //左下对齐
-                        case 18:
+                        case EnumTextAlign.RightBase:     //左下对齐
+                        case EnumTextAlign.LeftBottom:
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_BL;
                             break;
-                        case 32:    //中上对齐
+                        case EnumTextAlign.MidTop:    //中上对齐
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_TM;
                             break;
-                        case 3:
-                        case 4:     //中中对齐
-                        case 5:
-                        case 33:
-                        case 255:
+                        case EnumTextAlign.Aligned:
+                        case EnumTextAlign.Middle:     //中中对齐
+                        case EnumTextAlign.Fit:
+                        case EnumTextAlign.MidMid:
+                        case EnumTextAlign.None:
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_MM;
                             break;
-                        case 34:    //中下对齐
+                        case EnumTextAlign.MidBottom:    //中下对齐
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_BM;
                             break;
-                        case 48:    //右上对齐
+                        case EnumTextAlign.RightTop:    //右上对齐
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_TR;
                             break;
-                        case 49:    //右中对齐
+                        case EnumTextAlign.RightMid:    //右中对齐
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_MR;
                             break;
-                        case 50:    //右下对齐
+                        case EnumTextAlign.RightBottom:    //右下对齐
                             textStyle.Align = EN_TEXTALIGN.EN_ALIGN_BR;
                             break;
                     }
@@ -552,8 +552,7 @@ namespace RevitElment
             Family family1 = LoadTextFamilySymbolVb();
             Family family2 = LoadTextFamilySymbolHb();
 
-            int totalCount = lstDT.Count;
-            double ratio = 100.0 / (double)totalCount;
+            double ratio = 100.0 / lstDT.Count;
 
             int i = 0;
             foreach (var drawText in lstDT)
@@ -680,7 +679,7 @@ namespace RevitElment
         }
         #endregion
 
-        #region 方向变换
+        #region 比例缩放
 
         private void ScalePoint(ref Mi_XYZ pt)
         {
@@ -697,7 +696,7 @@ namespace RevitElment
         }
         private void ScalePolyCurve(ref Mi_Area pc)
         {
-            ((Mi_PolyCurve)pc).ZoomRatio(m_Ratio);
+            pc.ZoomRatio(m_Ratio);
         }
         #endregion
     }

@@ -70,10 +70,9 @@ namespace RevitElment
             {
                 FamilyManager fmyMgr = fmy_doc.FamilyManager;
                 FamilyParameter pMaterial = fmyMgr.AddParameter("材质", BuiltInParameterGroup.PG_GEOMETRY, ParameterType.Material, false);
-                CurveArrArray arrOutLine = m_OutLine;
                 // 获得标高1
                 SketchPlane skPlane = GetSketchPlane(fmy_doc);
-                Extrusion extrusion = fmy_doc.FamilyCreate.NewExtrusion(true, arrOutLine, skPlane, 13.123359580052494);
+                Extrusion extrusion = fmy_doc.FamilyCreate.NewExtrusion(true, m_OutLine, skPlane, 13.123359580052494);
                 fmy_doc.Regenerate();
                 // 草图高为4000mm处一面作为标注处理
                 Reference refer = null;
@@ -89,7 +88,7 @@ namespace RevitElment
                         foreach (Face f in solid.Faces)
                         {
                             // 获得顶面
-                            if (f.ComputeNormal(new UV()).IsAlmostEqualTo(new XYZ(0, 0, 1)))
+                            if (f.ComputeNormal(new UV()).IsAlmostEqualTo(XYZ.BasisZ))
                             {
                                 refer = f.Reference;
                             }
@@ -144,11 +143,10 @@ namespace RevitElment
                 FamilyManager fmyMgr = fmy_doc.FamilyManager;
                 FamilyParameter pMaterial = fmyMgr.AddParameter("材质", BuiltInParameterGroup.PG_GEOMETRY, ParameterType.Material, false);
 
-                CurveArrArray arrOutLine = m_OutLine;
                 // 放样剖面创建
                 // 获得草图平面
                 SketchPlane skPlane = CreateSketchPlane(fmy_doc, XYZ.BasisZ, XYZ.Zero);
-                SweepProfile sweepProfile = app.Create.NewCurveLoopsProfile(arrOutLine);
+                SweepProfile sweepProfile = app.Create.NewCurveLoopsProfile(m_OutLine);
                 // 轨迹曲线创建
                 XYZ px = new XYZ(4.101049868766375, 0, 0);
                 XYZ qx = new XYZ(-4.101049868766375, 0, 0);
@@ -178,8 +176,7 @@ namespace RevitElment
         */
         public Hi_RcFamily ReturnRcFamily()
         {
-            Hi_RcFamily rcFmy = new Hi_RcFamily(commandData, m_Family);
-            return rcFmy;
+            return new Hi_RcFamily(commandData, m_Family);
         }
         /* 
         ReturnFamily;返回所创建Family对象
@@ -198,8 +195,7 @@ namespace RevitElment
             familyCollector.OfClass(typeof(Level));
             Level level = familyCollector.First(m => m.Name == "高于参照标高") as Level;
             // 获得level标高
-            Reference reference = new Reference(level);
-            return reference;
+            return new Reference(level);
         }
         /* 
         GetView;获得族文档中前视图
@@ -221,8 +217,7 @@ namespace RevitElment
         {
             FilteredElementCollector familyCollector = new FilteredElementCollector(doc);
             familyCollector.OfClass(typeof(SketchPlane));
-            SketchPlane skPlane = familyCollector.First(m => m.Name == "低于参照标高") as SketchPlane;
-            return skPlane;
+            return familyCollector.First(m => m.Name == "低于参照标高") as SketchPlane;
         }
         /*
         CreateSketchPlane;创建工作平面

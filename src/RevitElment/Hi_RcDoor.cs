@@ -164,8 +164,7 @@ namespace RevitElment
                 {
                     return null;
                 }
-                Mi_XYZ pti = Hi_TGeo.TransPt(pt);
-                return pti;
+                return Hi_TGeo.TransPt(pt);
             }
             set 
             {

@@ -329,10 +329,9 @@ namespace RevitElment
             {
                 if (m_rvtBeam != null)
                 {
-                    double valueTemp = value;
                     Hi_TPara.SetParaValue(m_rvtBeam,
                         BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE,
-                        valueTemp);
+                        value);
                 }
             }
         }
@@ -346,9 +345,8 @@ namespace RevitElment
             {
                 if (m_rvtBeam != null)
                 {
-                    int valueTemp = value;
                     Hi_TPara.SetParaValue(m_rvtBeam,
-                        BuiltInParameter.Y_JUSTIFICATION, valueTemp);
+                        BuiltInParameter.Y_JUSTIFICATION, value);
                     this.InitData();
                 }
             }
@@ -439,9 +437,8 @@ namespace RevitElment
             {
                 if (m_rvtBeam != null)
                 {
-                    int valueTemp = value;
                     Hi_TPara.SetParaValue(m_rvtBeam,
-                        BuiltInParameter.Z_JUSTIFICATION, valueTemp);
+                        BuiltInParameter.Z_JUSTIFICATION, value);
                 }
             }
         }

@@ -59,7 +59,7 @@ namespace RevitElment
             XYZ normalvec = new XYZ(0, 0, -1);
             if (value < 0)
             {
-                normalvec = new XYZ(0, 0, 1);
+                normalvec = XYZ.BasisZ;
             }
             m_areaLoad = AreaLoad.Create(Doc, cvArray, normalvec, loadtype.AreaLoadType());
             if (m_areaLoad == null) return;
@@ -74,7 +74,7 @@ namespace RevitElment
             Mi_XYZ normal = null;
             normal = new Mi_XYZ(0, 0, -1);
 
-            Autodesk.Revit.DB.XYZ origin = new Autodesk.Revit.DB.XYZ(0, 0, 0);
+            Autodesk.Revit.DB.XYZ origin = Autodesk.Revit.DB.XYZ.Zero;
 
             Autodesk.Revit.DB.XYZ loaddir = Hi_TGeo.TransPt(normal);
             Plane plane= Plane.CreateByNormalAndOrigin(Hi_TGeo.TransPt(normal), origin);
@@ -90,7 +90,7 @@ namespace RevitElment
             Autodesk.Revit.DB.XYZ pt = Hi_TGeo.TransPt(point);
 
             Autodesk.Revit.DB.XYZ loaddir =new Autodesk.Revit.DB.XYZ(0, 0,-1);
-            Autodesk.Revit.DB.XYZ origin = new Autodesk.Revit.DB.XYZ(0, 0, 0);
+            Autodesk.Revit.DB.XYZ origin = Autodesk.Revit.DB.XYZ.Zero;
 
             Plane plane = Plane.CreateByNormalAndOrigin(loaddir, origin);
             SketchPlane sketchPlane = SketchPlane.Create(Doc, plane);

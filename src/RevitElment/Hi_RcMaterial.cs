@@ -80,7 +80,7 @@ namespace RevitElment
                 if (m_rvtMaterial != null)
                 {
                     int number = Hi_TDwPublic.RGBToInt(
-                        (int)m_Color.Red, (int)m_Color.Green, (int)m_Color.Blue);
+                        m_Color.Red, m_Color.Green, m_Color.Blue);
                     Hi_TPara.SetParaValue(m_rvtMaterial, BuiltInParameter.MATERIAL_COLOR, number);
                 }
             }

@@ -340,8 +340,7 @@ namespace RevitElment
 
         public List<Hi_RcFamilySymbol> ReturnDoorSymbol()
         {
-            List<Hi_RcFamilySymbol> hi_RcFamilySymbols = ReturnFamilySymbol(BuiltInCategory.OST_Doors);
-            return hi_RcFamilySymbols;
+            return ReturnFamilySymbol(BuiltInCategory.OST_Doors);
         }
 
         public List<Hi_RcFamilySymbol> ReturnExistDoorSymbol()
@@ -397,8 +396,7 @@ namespace RevitElment
 
         public List<Hi_RcFamilySymbol> ReturnWindowSymbol()
         {
-            List<Hi_RcFamilySymbol> hi_RcFamilySymbols = ReturnFamilySymbol(BuiltInCategory.OST_Windows);
-            return hi_RcFamilySymbols;
+            return ReturnFamilySymbol(BuiltInCategory.OST_Windows);
         }
 
         public List<Hi_RcFamilySymbol> ReturnExistWindowSymbol()
@@ -510,7 +508,7 @@ namespace RevitElment
                             int w = 0;
                             int h = 0;
 
-                            RevitGeo.Mi_Line l = RevitTool.Hi_TGeo.TransCv(hop.Instance.BoundaryCurves[0] as Line) as RevitGeo.Mi_Line;
+                            RevitGeo.Mi_Line l = RevitTool.Hi_TGeo.TransCv(hop.Instance.BoundaryCurves[0]) as RevitGeo.Mi_Line;
                             RevitGeo.Mi_XYZ v = l.DirectionAt(0).Vector();
                             RevitGeo.Mi_Line l2 = RevitTool.Hi_TGeo.TransCv(hop.Instance.BoundaryCurves[1]) as RevitGeo.Mi_Line;
 
@@ -544,7 +542,7 @@ namespace RevitElment
 
                         if ((hop.Instance.BoundaryCurves[0] as Arc) != null)
                         {
-                            RevitGeo.Mi_Arc arc = RevitTool.Hi_TGeo.TransCv(hop.Instance.BoundaryCurves[0] as Arc) as RevitGeo.Mi_Arc;
+                            RevitGeo.Mi_Arc arc = RevitTool.Hi_TGeo.TransCv(hop.Instance.BoundaryCurves[0]) as RevitGeo.Mi_Arc;
                             int r = (int)Math.Round(arc.Radius);
                             bool isExist = false;
                             for (int i = 0; i < width.Count; i++)
@@ -661,8 +659,7 @@ namespace RevitElment
                 clt = new FilteredElementCollector(Doc, view.Id);
             }
             clt.WherePasses(filter);
-            List<TextNote> tn = clt.ToElements().ToList().ConvertAll((Element e) => e as TextNote);
-            return tn;
+            return clt.ToElements().ToList().ConvertAll((Element e) => e as TextNote);
         }
 
         public List<Category> ReturnExistCategory(View view = null)

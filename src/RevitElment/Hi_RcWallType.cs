@@ -157,8 +157,7 @@ namespace RevitElment
                 {
                     doubleWidth = Hi_TPara.GetParaValue<double>(m_rvtWallType, "厚度") * 304.8;
                 }
-                int width = Convert.ToInt32(Math.Round(doubleWidth));
-                return width;
+                return Convert.ToInt32(Math.Round(doubleWidth));
             }
         }
         

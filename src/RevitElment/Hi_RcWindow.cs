@@ -142,8 +142,7 @@ namespace RevitElment
                 {
                     return null;
                 }
-                Mi_XYZ outpt = pt.TransPt();
-                return outpt;
+                return pt.TransPt();
             }
             set
             {
