@@ -162,16 +162,16 @@ namespace RevitElment
                     // 获得起始点
                     XYZ ptBtn1 = Hi_TGeo.TransPt(cur.EndPoint1.Copy());
                     // 设置当前点坐标为底高度
-                    ptBtn1 = new XYZ(ptBtn1.X, ptBtn1.Y, dBtnEve * 0.0032808398950131);
+                    ptBtn1 = new XYZ(ptBtn1.X, ptBtn1.Y, dBtnEve.British());
                     ptsBtn.Add(ptBtn1);
-                    XYZ ptTop1 = new XYZ(ptBtn1.X, ptBtn1.Y, dTopEve * 0.0032808398950131);
+                    XYZ ptTop1 = new XYZ(ptBtn1.X, ptBtn1.Y, dTopEve.British());
                     ptsTop.Add(ptTop1);
 
                     // 终点坐标
                     XYZ ptBtn2 =Hi_TGeo.TransPt( cur.EndPoint2.Copy());
                     // 设置当前点坐标为底高度
-                    ptBtn2 = new XYZ(ptBtn2.X, ptBtn2.Y, dBtnEve * 0.0032808398950131);
-                    XYZ ptTop2 = new XYZ(ptBtn2.X, ptBtn2.Y, dTopEve * 0.0032808398950131);
+                    ptBtn2 = new XYZ(ptBtn2.X, ptBtn2.Y, dBtnEve.British());
+                    XYZ ptTop2 = new XYZ(ptBtn2.X, ptBtn2.Y, dTopEve.British());
                     List<XYZ> ptsTmp = new List<XYZ>();
                     ptsTmp.Add(ptBtn1);
                     ptsTmp.Add(ptBtn2);

@@ -621,7 +621,7 @@ namespace RevitElment
                         break;
                     }
                 }
-                m_rvtFloor.SlabShapeEditor.ModifySubElement(edVets[i], newZ * 0.0032808398950131);
+                m_rvtFloor.SlabShapeEditor.ModifySubElement(edVets[i], newZ.British());
             }
         }
 

@@ -74,7 +74,7 @@ namespace RevitElment
                 m_rvtWallType = wtTemp.Duplicate(m_Name) as WallType;
                 CompoundStructure compStructure = m_rvtWallType.GetCompoundStructure();
                 int index = compStructure.GetLayers().ToList().FindIndex(e => e.Function == MaterialFunctionAssignment.Structure);
-                compStructure.SetLayerWidth(index, m_Thick * 0.0032808398950131);
+                compStructure.SetLayerWidth(index, Hi_TGeo.British(m_Thick));
                 // 更新墙构造
                 m_rvtWallType.SetCompoundStructure(compStructure);
                 return true;
@@ -137,7 +137,7 @@ namespace RevitElment
                     {
                         if (layer.Function == MaterialFunctionAssignment.Structure)
                         {
-                            compStructure.SetLayerWidth(index, value * 0.0032808398950131);
+                            compStructure.SetLayerWidth(index, Hi_TGeo.British(value));
                             break;
                         }
                         ++index;
